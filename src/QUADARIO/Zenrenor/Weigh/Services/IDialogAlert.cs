@@ -1,0 +1,11 @@
+namespace QUADARIO.Zenrenor.Weigh.Services
+{
+    /// <summary>
+    /// Dialogs a view can show on request.
+    /// </summary>
+    public interface IDialogAlert
+    {
+        void showSimpleDialogAlert(string message);
+        void showInventories();
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace TR.Zenrenor.Weigh
+{
+    /// <summary>
+    /// App
+    /// </summary>
+    public partial class App : Application
+    {
+    }
+}
