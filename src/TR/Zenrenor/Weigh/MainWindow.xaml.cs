@@ -17,7 +17,6 @@ using System.Net;
 using System.Windows.Input;
 using TR.Zenrenor.Weigh.Services;
 using System.Windows.Forms;
-using TR.Zenrenor.Weigh.Consumer;
 using Cursors = System.Windows.Input.Cursors;
 using MessageBox = System.Windows.Forms.MessageBox;
 

@@ -720,7 +720,7 @@ namespace TR.Zenrenor.Weigh.Dao
 
 
                 // File.CreateText replaces any existing file at this path.
-                using (StreamWriter outputFile = File.CreateText(pathDownload))
+                using (StreamWriter outputFile = System.IO.File.CreateText(pathDownload))
                 {
                     outputFile.WriteLine(Common.Language.getInfo("title_folios") + "," +
                     Common.Language.getInfo("title_user") + "," +
@@ -822,7 +822,7 @@ namespace TR.Zenrenor.Weigh.Dao
                 cmd.Parameters.AddWithValue("$date2", date2 ?? "");
                 SqliteDataReader dr = cmd.ExecuteReader();
 
-                using (StreamWriter outputFile = File.CreateText(pathDownload))
+                using (StreamWriter outputFile = System.IO.File.CreateText(pathDownload))
                 {
                     outputFile.WriteLine(
                     Common.Language.getInfo("general_code") + "," +

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 
 
 using TR.Zenrenor.Weigh.Common;
-using TR.Zenrenor.Weigh.DataManage;
 using TR.Zenrenor.Weigh.Models;
 using TR.Zenrenor.Weigh.Viewmodels;
 

@@ -4,9 +4,11 @@ using System.Runtime.CompilerServices;
     
 namespace TR.Zenrenor.Weigh.Viewmodels;
 
-public class BaseViewModel : INotifyPropertyChanged
+public partial class BaseViewModel : INotifyPropertyChanged
 {
     public event PropertyChangedEventHandler PropertyChanged;
+
+    public BaseViewModel() { }
 
     /// <summary>
     /// CallerMemberName fills in the calling property's name when none is passed. A null name tells

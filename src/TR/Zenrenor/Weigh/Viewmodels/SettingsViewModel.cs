@@ -527,17 +527,17 @@ namespace TR.Zenrenor.Weigh.Viewmodels
                 endControlScale = Common.Common.ENDCONTROL_DEFAULT_SCALE
             };
 
-            if (File.Exists(filePath))
+            if (System.IO.File.Exists(filePath))
             {
-                File.WriteAllText(filePath, JsonConvert.SerializeObject(dataCommunication));
+                System.IO.File.WriteAllText(filePath, JsonConvert.SerializeObject(dataCommunication));
             }
             else
             {
                 // File.Create's handle stays open while WriteAllText opens the same path, so this
                 // branch can fail with a sharing error; nothing here catches that.
-                using (File.Create(filePath))
+                using (System.IO.File.Create(filePath))
                 {
-                    File.WriteAllText(filePath, JsonConvert.SerializeObject(dataCommunication));
+                    System.IO.File.WriteAllText(filePath, JsonConvert.SerializeObject(dataCommunication));
                 }
             }
         }

@@ -6,11 +6,11 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using QUADARIO.Zenrenor.Weigh.Common;
-using QUADARIO.Zenrenor.Weigh.Models;
-using QUADARIO.Zenrenor.Weigh.Repositories;
+using TR.Zenrenor.Weigh.Common;
+using TR.Zenrenor.Weigh.Models;
+using TR.Zenrenor.Weigh.Repositories;
 
-namespace QUADARIO.Zenrenor.Weigh.Ui
+namespace TR.Zenrenor.Weigh.Ui
 {
     /// <summary>
     /// Lógica de interacción para Inventories.xaml

@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 
-namespace QUADARIO.Zenrenor.Weigh.Common
+namespace TR.Zenrenor.Weigh.Common
 {
     public class Validation
     {

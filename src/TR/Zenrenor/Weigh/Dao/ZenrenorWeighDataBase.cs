@@ -1,6 +1,6 @@
 using Microsoft.Data.Sqlite;
 
-namespace QUADARIO.Zenrenor.Weigh.Dao
+namespace TR.Zenrenor.Weigh.Dao
 {
     /// <summary>
     /// Lazily created process-wide holder of one SQLite connection to a relative file path. The

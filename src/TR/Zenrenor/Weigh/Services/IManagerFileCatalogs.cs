@@ -1,4 +1,4 @@
-namespace QUADARIO.Zenrenor.Weigh.Services
+namespace TR.Zenrenor.Weigh.Services
 {
     /// <summary>
     /// Catalog import and export through a file path.

@@ -1,12 +1,12 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using QUADARIO.Zenrenor.Weigh.Viewmodels;
+using TR.Zenrenor.Weigh.Viewmodels;
 using System.Windows.Media.Animation;
-using QUADARIO.Zenrenor.Weigh.Common;
-using QUADARIO.Zenrenor.Weigh.Repositories;
+using TR.Zenrenor.Weigh.Common;
+using TR.Zenrenor.Weigh.Repositories;
 
-namespace QUADARIO.Zenrenor.Weigh.Ui
+namespace TR.Zenrenor.Weigh.Ui
 {
     /// <summary>
     /// Lógica de interacción para HistoryTransaction.xaml

@@ -5,7 +5,7 @@ using System.Net.Sockets;
 using System.Net;
 using System.Windows;
 
-namespace QUADARIO.Zenrenor.Weigh.Common
+namespace TR.Zenrenor.Weigh.Common
 {
     /// <summary>
     /// Process-wide settings, codes, API paths and session helpers, all static and mutable at run
@@ -370,7 +370,7 @@ namespace QUADARIO.Zenrenor.Weigh.Common
             return JsonConvert.SerializeObject(new
             {
                 code = CODE_SERVER_NOT_FOUND,
-                message = QUADARIO.Zenrenor.Weigh.Common.Language.getInfo("message_server_error_connection")
+                message = TR.Zenrenor.Weigh.Common.Language.getInfo("message_server_error_connection")
             });
         }
 

@@ -1,4 +1,4 @@
-namespace QUADARIO.Zenrenor.Weigh.Services
+namespace TR.Zenrenor.Weigh.Services
 {
     /// <summary>
     /// Dialogs a view can show on request.

@@ -1,11 +1,12 @@
 using Microsoft.Data.Sqlite;
 using Newtonsoft.Json;
 using RestSharp;
+using System.IO;
 using System.Net;
-using QUADARIO.Zenrenor.Weigh.Common;
-using QUADARIO.Zenrenor.Weigh.Models;
+using TR.Zenrenor.Weigh.Common;
+using TR.Zenrenor.Weigh.Models;
 
-namespace QUADARIO.Zenrenor.Weigh.Dao
+namespace TR.Zenrenor.Weigh.Dao
 {
     /// <summary>
     /// Data access for tare records: a local SQLite table tcTare plus a remote service. Every

@@ -14,13 +14,12 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Forms;
 using System.Windows.Input;
-using QUADARIO.Zenrenor.Weigh.Common;
-using QUADARIO.Zenrenor.Weigh.Models;
-using QUADARIO.Zenrenor.Weigh.Repositories;
-using QUADARIO.Zenrenor.Weigh.Services;
-using QUADARIO.Zenrenor.Weigh.Views;
+using TR.Zenrenor.Weigh.Common;
+using TR.Zenrenor.Weigh.Models;
+using TR.Zenrenor.Weigh.Repositories;
+using TR.Zenrenor.Weigh.Services;
 
-namespace QUADARIO.Zenrenor.Weigh.Viewmodels
+namespace TR.Zenrenor.Weigh.Viewmodels
 {
     /// <summary>
     /// Backs the audit review screen. It keeps the full fetched list in

@@ -3,7 +3,7 @@ using System.Resources;
 using System.Globalization;
 using Microsoft.Data.Sqlite;
 
-namespace QUADARIO.Zenrenor.Weigh.Common
+namespace TR.Zenrenor.Weigh.Common
 {
     public class Language
     {

@@ -6,10 +6,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Threading.Tasks;
-using QUADARIO.Zenrenor.Weigh.Common;
-using QUADARIO.Zenrenor.Weigh.Models;
+using TR.Zenrenor.Weigh.Common;
+using TR.Zenrenor.Weigh.Models;
 
-namespace QUADARIO.Zenrenor.Weigh.Dao
+namespace TR.Zenrenor.Weigh.Dao
 {
     public class WarehouseDao
     {
