@@ -81,7 +81,7 @@ namespace TR.Zenrenor.Weigh.Ui
 
             // The returned task is discarded so the click handler returns without waiting for
             // printing.
-            _ = PrinterRepository.getPrinterByFolio(transaction);
+            PrinterRepository.getPrinterByFolio(transaction);
         }
 
         private void btnReturn_Click(object sender, RoutedEventArgs e)

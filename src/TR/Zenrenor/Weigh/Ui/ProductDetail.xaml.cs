@@ -39,7 +39,7 @@ namespace TR.Zenrenor.Weigh.Ui
 
         public ObservableCollection<ProductList> _products { get; set; }
 
-        private ObservableCollection<Tare> _tares;
+        private ObservableCollection<Models.Tare> _tares;
         private ProductRepository productRepository = new ProductRepository();
         private FileRepository fileRepository = new FileRepository();
         private Dictionary<string, int> dictionaryCategory = new Dictionary<string, int>();
@@ -233,7 +233,7 @@ namespace TR.Zenrenor.Weigh.Ui
                 dictionaryBusinessUnit.Clear();
 
                 var data = await TareRepository.tares();
-                ResponseDataGeneric<List<Tare>> responseTare = JsonConvert.DeserializeObject<ResponseDataGeneric<List<Tare>>>(data);
+                ResponseDataGeneric<List<Models.Tare>> responseTare = JsonConvert.DeserializeObject<ResponseDataGeneric<List<Models.Tare>>>(data);
                 // Categories are fixed here: "Laminados" maps to 1 and "Tornilleria" maps to 2.
                 cbxCategory.Items.Add("Laminados");
                 this.dictionaryCategory.Add("Laminados", 1);
@@ -241,8 +241,8 @@ namespace TR.Zenrenor.Weigh.Ui
                 this.dictionaryCategory.Add("Tornilleria", 2);
                 if (responseTare?.code == Common.Common.CODE_SUCCESS)
                 {
-                    _tares = new ObservableCollection<Tare>(responseTare.data);
-                    foreach (Tare tare in _tares)
+                    _tares = new ObservableCollection<Models.Tare>(responseTare.data);
+                    foreach (Models.Tare tare in _tares)
                     {
                         string tareName = tare.fTare.ToString() + "-" + tare.vDescription;
                         // Two tares with the same weight and description produce the same text.
@@ -277,7 +277,7 @@ namespace TR.Zenrenor.Weigh.Ui
                 cbxInventory.SelectedIndex = idInventory;
                 if (_tares != null)
                 {
-                    foreach (Tare tareRec in _tares)
+                    foreach (Models.Tare tareRec in _tares)
                     {
                         string tareNameRec = tareRec.fTare.ToString() + "-" + tareRec.vDescription;
                         // Looks the tare up by id and selects it by its display text, because the

@@ -23,12 +23,12 @@ namespace TR.Zenrenor.Weigh.Ui
             _IManagerFileCatalogs = IManagerFileCatalogs;
             // Column headers are set once here from Language, so a language change after
             // construction does not relabel them.
-            HeaderName.Header = Language.getInfo("general_name");
-            HeaderCode.Header = Language.getInfo("general_codes");
-            HeaderTheoricalWeight.Header = Language.getInfo("general_theoretical_weight");
-            HeaderQuantityAvailable.Header = Language.getInfo("general_quantity_available");
-            HeaderQuantityOnHand.Header = Language.getInfo("general_quantity_on_hand");
-            HeaderDate.Header = Language.getInfo("general_date");
+            HeaderName.Header = Common.Language.getInfo("general_name");
+            HeaderCode.Header = Common.Language.getInfo("general_codes");
+            HeaderTheoricalWeight.Header = Common.Language.getInfo("general_theoretical_weight");
+            HeaderQuantityAvailable.Header = Common.Language.getInfo("general_quantity_available");
+            HeaderQuantityOnHand.Header = Common.Language.getInfo("general_quantity_on_hand");
+            HeaderDate.Header = Common.Language.getInfo("general_date");
         }
 
         private void UC_Unloaded(object sender, RoutedEventArgs e)
@@ -72,7 +72,7 @@ namespace TR.Zenrenor.Weigh.Ui
             catch (Exception ex)
             {
                 String message = ex.Message;
-                mainWindow.showMessage(Language.getInfo("message_error_send_information"));
+                mainWindow.showMessage(Common.Language.getInfo("message_error_send_information"));
             }
         }
 

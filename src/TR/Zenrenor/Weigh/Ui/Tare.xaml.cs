@@ -79,7 +79,7 @@ namespace TR.Zenrenor.Weigh.Ui
             catch (Exception ex)
             {
                 MainWindow win = (MainWindow)Window.GetWindow(this);
-                win.showMessage(Language.getInfo("message_error_load_information"));
+                win.showMessage(Common.Language.getInfo("message_error_load_information"));
             }
         }
 
@@ -208,7 +208,7 @@ namespace TR.Zenrenor.Weigh.Ui
             // refused once 10 tares exist, even when an existing one is being edited.
             if (Common.Common.APP_LIMETED && _tares.Count >= Common.Common.MAX_REGISTER)
             {
-                win.showMessage(Language.getInfo("message_access_limited"));
+                win.showMessage(Common.Language.getInfo("message_access_limited"));
                 return;
             }
             if (Common.Validation.CreateTare(vDescription.Text, fTare.Text, vSize.Text, cbxMaterialType.SelectedIndex))
@@ -224,12 +224,12 @@ namespace TR.Zenrenor.Weigh.Ui
                 }
                 else
                 {
-                    win.showMessage(Language.getInfo("message_not_save"));
+                    win.showMessage(Common.Language.getInfo("message_not_save"));
                 }
             }
             else
             {
-                win.showMessage(Language.getInfo("message_enter_all_information"));
+                win.showMessage(Common.Language.getInfo("message_enter_all_information"));
             }
         }
 
@@ -311,13 +311,13 @@ namespace TR.Zenrenor.Weigh.Ui
 
         public void loadLanguage()
         {
-            vDescription.SetValue(MaterialDesignThemes.Wpf.HintAssist.HintProperty, Language.getInfo("general_description"));
+            vDescription.SetValue(MaterialDesignThemes.Wpf.HintAssist.HintProperty, Common.Language.getInfo("general_description"));
             // The hints carry their units: size in metres, tare in kilograms.
-            vSize.SetValue(MaterialDesignThemes.Wpf.HintAssist.HintProperty, Language.getInfo("general_size") + " (m)");
-            fTare.SetValue(MaterialDesignThemes.Wpf.HintAssist.HintProperty, Language.getInfo("general_tare") + " (kg)");
-            cbxMaterialType.SetValue(MaterialDesignThemes.Wpf.HintAssist.HintProperty, Language.getInfo("general_material_type"));
-            btnSave.ToolTip = Language.getInfo("general_save");
-            txtBtnSave.Text = Language.getInfo("general_save");
+            vSize.SetValue(MaterialDesignThemes.Wpf.HintAssist.HintProperty, Common.Language.getInfo("general_size") + " (m)");
+            fTare.SetValue(MaterialDesignThemes.Wpf.HintAssist.HintProperty, Common.Language.getInfo("general_tare") + " (kg)");
+            cbxMaterialType.SetValue(MaterialDesignThemes.Wpf.HintAssist.HintProperty, Common.Language.getInfo("general_material_type"));
+            btnSave.ToolTip = Common.Language.getInfo("general_save");
+            txtBtnSave.Text = Common.Language.getInfo("general_save");
         }
     }
 }

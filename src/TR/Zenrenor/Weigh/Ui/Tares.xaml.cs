@@ -25,10 +25,10 @@ namespace TR.Zenrenor.Weigh.Ui
             this.Unloaded += UC_Unloaded;
             // Headers are read once at construction; a later language change only shows after the
             // control is recreated.
-            HeaderDescription.Header = Language.getInfo("general_description");
-            HeaderDate.Header = Language.getInfo("general_date");
-            HeaderSize.Header = Language.getInfo("general_size");
-            HeaderTares.Header = Language.getInfo("title_tares");
+            HeaderDescription.Header = Common.Language.getInfo("general_description");
+            HeaderDate.Header = Common.Language.getInfo("general_date");
+            HeaderSize.Header = Common.Language.getInfo("general_size");
+            HeaderTares.Header = Common.Language.getInfo("title_tares");
         }
         private void UC_Unloaded(object sender,
                                 RoutedEventArgs e)
@@ -59,7 +59,7 @@ namespace TR.Zenrenor.Weigh.Ui
             try
             {
 
-                Tare currentInfo = (Tare)dgTares.SelectedItem;
+                Models.Tare currentInfo = (Models.Tare)dgTares.SelectedItem;
                 if (currentInfo != null)
                 {
                     // idTare may be any nullable or boxed type, so it is turned to text and
@@ -74,7 +74,7 @@ namespace TR.Zenrenor.Weigh.Ui
             }
             catch (Exception ex)
             {
-                mtw.showMessage(Language.getInfo("message_error_send_information"));
+                mtw.showMessage(Common.Language.getInfo("message_error_send_information"));
             }
         }
 

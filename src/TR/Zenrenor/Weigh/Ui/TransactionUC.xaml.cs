@@ -39,7 +39,7 @@ namespace TR.Zenrenor.Weigh.Ui
         private Dictionary<string, int> dictionaryProduct = new Dictionary<string, int>();
         public bool tareDetected = false;
         private ObservableCollection<Product> _products;
-        private ObservableCollection<Tare> _tares;
+        private ObservableCollection<Models.Tare> _tares;
         
         public TransactionUC()
         {
@@ -74,10 +74,10 @@ namespace TR.Zenrenor.Weigh.Ui
                         }
                     }
                 }
-                ResponseDataGeneric<List<Tare>> response_tares = JsonConvert.DeserializeObject<ResponseDataGeneric<List<Tare>>>(await TareRepository.tares());
+                ResponseDataGeneric<List<Models.Tare>> response_tares = JsonConvert.DeserializeObject<ResponseDataGeneric<List<Models.Tare>>>(await TareRepository.tares());
                 if (response_tares?.code == Common.Common.CODE_SUCCESS)
                 {
-                    _tares = new ObservableCollection<Tare>(response_tares.data);
+                    _tares = new ObservableCollection<Models.Tare>(response_tares.data);
                     foreach (var tare in _tares)
                     {
                         // Tare items are built as "tare-description", and cbxTare_SelectionChanged
@@ -179,13 +179,13 @@ namespace TR.Zenrenor.Weigh.Ui
             try
             {
                 
-                APSerialPortController serialPortController = (APSerialPortController)APCommunicationFactory.GetCommunication(CommunicationType.SerialPort, FirmwareVersion.V2);
-                serialPortController.NewSerialPortDataRecieved += new EventHandler<APSerialPortDataEventArgs>(SerialPortController_NewSerialPortDataRecieved);                
-                serialPortController.OnScaleStatus += ScaleStatus;
-                serialPortController.OnCheckNetwork += CheckNetwork;
-                serialPortController.OnSecurityPermission += SecurityPermission;
-                serialPortController.OnSocketClosed += SocketClose;
-                serialPortController.Sync();
+                serialController = (APSerialPortController)APCommunicationFactory.GetCommunication(CommunicationType.SerialPort, FirmwareVersion.V2);
+                serialController.NewSerialPortDataRecieved += new EventHandler<APSerialPortDataEventArgs>(SerialPortController_NewSerialPortDataRecieved);                
+                serialController.OnScaleStatus += ScaleStatus;
+                serialController.OnCheckNetwork += CheckNetwork;
+                serialController.OnSecurityPermission += SecurityPermission;
+                serialController.OnSocketClosed += SocketClose;
+                serialController.Sync();
                 
             }
             catch (Exception ex)
@@ -392,7 +392,8 @@ namespace TR.Zenrenor.Weigh.Ui
                     fThickness.Text = responseProduct.data.fThickness;
                     fWidth.Text = responseProduct.data.vSize;
                     fTare.Text = responseProduct.data.fTare;
-                    cbxTare.SelectedValue = responseProduct.data.fTare;
+                    Models.Tare productTare = _tares?.FirstOrDefault(t => t.idTare == responseProduct.data.idTare);
+                    cbxTare.SelectedValue = productTare == null ? null : productTare.fTare + "-" + productTare.vDescription;
                     vDescription.Text = "";
                     ImageViewer1.Source = new BitmapImage(new Uri(Common.Common.IMAGE_DEFAULT_PATH, UriKind.Relative));
                 }

@@ -35,6 +35,27 @@ namespace TR.Zenrenor.Weigh.Ui
             }
         }
 
+        private void dgUsers_SelectedCellsChanged(object sender, System.Windows.Controls.SelectedCellsChangedEventArgs e)
+        {
+            MainWindow? mainWindow = (MainWindow?)Window.GetWindow(this);
+            try
+            {
+                Models.User? currentInfo = (Models.User?)dgUsers.SelectedItem;
+                if (currentInfo != null)
+                {
+                    int idUser = currentInfo.idUser != null ? int.Parse(currentInfo.idUser) : 0;
+                    if (idUser > 0)
+                    {
+                        mainWindow?.UserDetail(idUser);
+                    }
+                }
+            }
+            catch (System.Exception)
+            {
+                mainWindow?.showMessage(Common.Language.getInfo("message_error_send_information"));
+            }
+        }
+
         private void btnAdd_Click(object sender, RoutedEventArgs e)
         {
             MainWindow? mainWindow = (MainWindow?)Window.GetWindow(this);

@@ -21,6 +21,21 @@ namespace TR.Zenrenor.Weigh.Ui
 
         public async void LoadInfo(int inventoryId)
         {
+            this.idInventory = inventoryId;
+            dgWarehouses.ItemsSource = null;
+            dgWarehouses.Items.Clear();
+
+            ResponseDataGeneric<List<Warehouse>>? dataResult = JsonConvert.DeserializeObject<ResponseDataGeneric<List<Warehouse>>>(await WarehouseRepository.warehouses(inventoryId));
+
+            if (dataResult?.code == Common.Common.CODE_SUCCESS)
+            {
+                warehouseList = dataResult.data;
+
+                foreach (Warehouse item in warehouseList)
+                {
+                    dgWarehouses.Items.Add(new Warehouse { WarehouseId = item.WarehouseId, WarehouseName = item.WarehouseName });
+                }
+            }
         }
 
         private void Search_PreviewTextInput(object sender, TextCompositionEventArgs e)

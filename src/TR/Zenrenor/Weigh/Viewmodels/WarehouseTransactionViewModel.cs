@@ -19,7 +19,7 @@ using AP.Data.Transfer.Controllers;
 
 namespace TR.Zenrenor.Weigh.Viewmodels;
 
-public class AccountingProductPhysicalInventoryViewModel : BaseViewModel
+public class WarehouseTransactionViewModel : BaseViewModel
 {
     #region commands
     public ICommand SaveCommand { get; }
@@ -499,15 +499,31 @@ public class AccountingProductPhysicalInventoryViewModel : BaseViewModel
         }
     }
     
+    private bool _isOutput;
+    public bool IsOutput
+    {
+        get
+        {
+            return this._isOutput;
+        }
+        set
+        {
+            this._isOutput = value;
+            this.OnPropertyChanged("IsOutput");
+        }
+    }
+
     private IDialogAlert _dialogAlert;
+    private IWeighingResult _weighingResult;
     #endregion
 
     /// <summary>
     /// Product and tare lists are loaded synchronously through .Result before the view opens, and
     /// the scale connection is opened here.
     /// </summary>
-    public AccountingProductPhysicalInventoryViewModel(IDialogAlert dialogAlert)
+    public WarehouseTransactionViewModel(IDialogAlert dialogAlert, IWeighingResult weighingResult)
     {
+        _weighingResult = weighingResult;
         allProducts = GetProducts();
         // _products keeps the full list, while Products shows the filtered subset.
         _products = new ObservableCollection<ProductList>(allProducts.Result.ToList());
@@ -861,6 +877,55 @@ public class AccountingProductPhysicalInventoryViewModel : BaseViewModel
         if (SelectedTare == null)
         { 
             ShowAlert(Language.getInfo("message_select_tare"));
+            return;
+        }
+
+        // Opened for the physical inventory count: the weighed pieces go back to the counted row.
+        if (Common.Common.isModule)
+        {
+            _weighingResult.OnWeighingResult(new Weighing
+            {
+                weight = Weight ?? "0",
+                netWeight = NetWeight ?? "0",
+                pieces = Pieces.ToString(),
+                tare = SelectedTare.fTare
+            });
+            _dialogAlert.showInventories();
+            return;
+        }
+
+        try
+        {
+            ResponseDataGeneric<string> nextFolio = JsonConvert.DeserializeObject<ResponseDataGeneric<string>>(await TransactionRepository.nextFolio());
+            if (nextFolio?.code == Common.Common.CODE_SUCCESS)
+            {
+                Folio = nextFolio.data;
+            }
+
+            ProductRepository.saveTheoreticalWeight(new Product { idProduct = IdProduct.ToString(), fTheoreticalWeight = TheoreticalWeight });
+
+            Transaction transaction = new Transaction();
+            transaction.TransactionId = Common.Common.ID_ZERO;
+            transaction.UserId = Common.Common.ID_USER_DEFAULT;
+            transaction.ProductId = IdProduct;
+            transaction.TransactionType = (IsOutput ? Common.Common.TRANSACTION_TYPE_OUTPUT : Common.Common.TRANSACTION_TYPE_INPUT).ToString();
+            transaction.Weight = float.Parse(Weight ?? "0");
+            transaction.Tare = float.Parse(SelectedTare.fTare);
+            transaction.NetWeight = float.Parse(NetWeight ?? "0");
+            transaction.TotalPieces = Pieces;
+            transaction.Comment = string.Empty;
+            transaction.Folio = Folio;
+            transaction.Step = Common.Common.ID_ZERO;
+            transaction.Status = Common.Common.STATUS_SUCCESS;
+            transaction.Creation = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            transaction.LastUpdate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+
+            Response response = JsonConvert.DeserializeObject<Response>(await TransactionRepository.save(transaction));
+            ShowAlert(Language.getInfo(response?.code == Common.Common.CODE_SUCCESS ? "message_save_successfully" : "message_not_save"));
+        }
+        catch (Exception)
+        {
+            ShowAlert(Language.getInfo("message_error_send_information"));
         }
     }
     
