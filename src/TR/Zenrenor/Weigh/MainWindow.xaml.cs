@@ -33,6 +33,7 @@ namespace TR.Zenrenor.Weigh
         /// </summary>
         Ui.WarehouseTransaction warehouseTransaction;
         Ui.HistoryTransaction historyTransaction = new Ui.HistoryTransaction();
+        Ui.HistoryTransactionDetail historyTransactionDetail = new Ui.HistoryTransactionDetail();
         Ui.TransactionUC transactionUC = new Ui.TransactionUC();
         Ui.ProductDetail productDetail = new Ui.ProductDetail();
         Ui.Samples samples;
@@ -238,6 +239,14 @@ namespace TR.Zenrenor.Weigh
             ChangeTitle(Common.Language.getInfo("title_history"));
             hideButtonAndForms();
             ContentMenu.Content = historyTransaction;
+        }
+
+        public void HistoryTransactionDetail(string folio)
+        {
+            ChangeTitle(Common.Language.getInfo("title_folio_detail"));
+            historyTransactionDetail.LoadHistoryTransactionDetail(folio);
+            hideButtonAndForms();
+            ContentMenu.Content = historyTransactionDetail;
         }
 
         public void Products()

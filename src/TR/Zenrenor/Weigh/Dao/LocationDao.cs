@@ -92,7 +92,7 @@ namespace TR.Zenrenor.Weigh.Dao
                 query = conn.CreateCommand();
                 query.CommandText = "SELECT last_insert_rowid();";
 
-                // The id is returned as a string in locationId, for example "42", not as a number.
+                // The id is returned as a string in data, for example "42", not as a number.
                 string id = query.ExecuteScalar().ToString();
 
                 conn.Close();
@@ -102,7 +102,7 @@ namespace TR.Zenrenor.Weigh.Dao
 
                     code = Common.Common.CODE_SUCCESS,
                     message = "Locations was saved",
-                    locationId = id
+                    data = id
 
                 });
 

@@ -64,7 +64,7 @@ namespace TR.Zenrenor.Weigh.Dao
 
                     code = Common.Common.CODE_SUCCESS,
                     message = "Material types were retrieved",
-                    list = materialTypes
+                    data = materialTypes
 
                 });
             }

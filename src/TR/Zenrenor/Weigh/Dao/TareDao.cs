@@ -10,7 +10,7 @@ namespace TR.Zenrenor.Weigh.Dao
 {
     /// <summary>
     /// Data access for tare records: a local SQLite table tcTare plus a remote service. Every
-    /// method answers with a JSON string holding code and message, and value on a successful read,
+    /// method answers with a JSON string holding code and message, and data on a successful read,
     /// instead of throwing.
     /// </summary>
     public class TareDao
@@ -138,7 +138,7 @@ namespace TR.Zenrenor.Weigh.Dao
 
                 // Close is only reached on success. On an exception the connection stays open.
                 connection.Close();
-                string jsonResult = JsonConvert.SerializeObject(new { code = Common.Common.CODE_SUCCESS, message = "Tares were retrieved", value = tares });
+                string jsonResult = JsonConvert.SerializeObject(new { code = Common.Common.CODE_SUCCESS, message = "Tares were retrieved", data = tares });
                 return jsonResult;
 
             }
@@ -177,7 +177,7 @@ namespace TR.Zenrenor.Weigh.Dao
                 if (exist)
                 {
                     var tare = new { idTare = idTare, idMaterialType = idMaterialType, fTare = fTare, vSize = vSize, vDescription = vDescription, dtCreation = dtCreation };
-                    string jsonResult = JsonConvert.SerializeObject(new { code = Common.Common.CODE_SUCCESS, message = "Tare was found", value = tare });
+                    string jsonResult = JsonConvert.SerializeObject(new { code = Common.Common.CODE_SUCCESS, message = "Tare was found", data = tare });
                     return jsonResult;
                 }
                 // "Not found" and a query failure give the same code and message, so callers

@@ -128,8 +128,8 @@ namespace TR.Zenrenor.Weigh.Dao
 
         /// <summary>
         /// Overwrites every column of the row matching TransactionId except Creation, which keeps
-        /// its first value. The method returns an empty string on both success and failure. Errors
-        /// surface only through the message box.
+        /// its first value. The method answers with the code/message envelope; errors also show a
+        /// message box.
         /// </summary>
         public static async Task<string> updateTransaction(Transaction transaction)
         {
@@ -162,12 +162,12 @@ namespace TR.Zenrenor.Weigh.Dao
                 cmd.Parameters.AddWithValue("$lastUpdate", transaction.LastUpdate ?? "");
                 cmd.ExecuteNonQuery();
                 conn.Close();
-                return "";
+                return JsonConvert.SerializeObject(new { code = Common.Common.CODE_SUCCESS, message = "Transaction was saved" });
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, "", MessageBoxButton.OK);
-                return "";
+                return JsonConvert.SerializeObject(new { code = Common.Common.CODE_ERROR, message = "Error in Transaction" });
             }
         }
 
@@ -325,7 +325,7 @@ namespace TR.Zenrenor.Weigh.Dao
                     thinkness = dr["fThickness"].ToString();
                     weight = dr["fTheoreticalWeight"].ToString();
                     description = dr["vDescription"].ToString();
-                    // izrTare carries the inventory item's QuantityAvailable, not a tare value.
+                    // izrtare carries the inventory item's QuantityAvailable, not a tare value.
                     izrtare = dr["iQuantityAvailable"].ToString();
                     iQuantityOnHand = dr["iQuantityOnHand"].ToString();
                     unidad = "";
@@ -346,11 +346,12 @@ namespace TR.Zenrenor.Weigh.Dao
                         vName = name,
                         vNameSap = nameSap,
                         vCode = code,
-                        vDimension = dimension,
+                        vSize = dimension,
                         fThickness = thinkness,
                         fTheoreticalWeight = weight,
                         vUnidad = unidad,
-                        izrTare = izrtare,
+                        iQuantityAvailable = izrtare,
+                        vProductName = name,
                         iQuantityOnHand = iQuantityOnHand,
                         vDescription = description
                     };
@@ -594,7 +595,11 @@ namespace TR.Zenrenor.Weigh.Dao
 
                     var transaction = new Transaction
                     {
-                        idTransaction = dr["UserId"].ToString(),
+                        idTransaction = dr["idTransaction"].ToString(),
+                        Folio = dr["Folio"].ToString(),
+                        Code = dr["vCode"].ToString(),
+                        NetWeight = dr["fNetWeight"] is DBNull ? 0 : Convert.ToSingle(dr["fNetWeight"]),
+                        TotalPieces = dr["iTotalPieces"] is DBNull ? 0 : Convert.ToInt32(dr["iTotalPieces"]),
                         vName = dr["vName"].ToString(),
                         vCode = dr["vCode"].ToString(),
                         vProductName = dr["vProductName"].ToString(),

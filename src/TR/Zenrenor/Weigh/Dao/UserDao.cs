@@ -352,10 +352,10 @@ namespace TR.Zenrenor.Weigh.Dao
                 {
                     var data = new {
                         idUser = id, 
-                        profileId = profile_id, 
-                        name = name,
-                        email = email,
-                        token = ""
+                        idUserProfile = profile_id, 
+                        vName = name,
+                        vEmail = email,
+                        vToken = ""
                     };
                     return JsonConvert.SerializeObject(new { code = Common.Common.CODE_SUCCESS, message = "User is authenticated.", data});
                 }
@@ -442,14 +442,14 @@ namespace TR.Zenrenor.Weigh.Dao
                     var data = new
                     {
                         idUser = id_user, 
-                        user_profile_id = user_profile_id, 
-                        name = name,
-                        password = password,
-                        email = email,
-                        token = token,
-                        status = status,
-                        creation = creation,
-                        last_update = last_update
+                        idUserProfile = user_profile_id, 
+                        vName = name,
+                        vPassword = password,
+                        vEmail = email,
+                        vToken = token,
+                        iStatus = status,
+                        dtCreation = creation,
+                        dtLastUpdate = last_update
                     };
                     return JsonConvert.SerializeObject(new
                     {

@@ -49,5 +49,19 @@ namespace TR.Zenrenor.Weigh.Dao
             return conn;
 
         }
+
+        /// <summary>
+        /// Creates the database at databasePath from the schema file when the database does not exist yet.
+        /// </summary>
+        public static void create(string databasePath, string schemaPath)
+        {
+            if (System.IO.File.Exists(databasePath))
+                return;
+            using (var connection = new SqliteConnection("Data Source=" + databasePath + ";"))
+            {
+                connection.Open();
+                new SqliteCommand(System.IO.File.ReadAllText(schemaPath), connection).ExecuteNonQuery();
+            }
+        }
     }
 }

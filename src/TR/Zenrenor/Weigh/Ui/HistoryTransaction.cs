@@ -51,5 +51,18 @@ namespace TR.Zenrenor.Weigh.Ui
                 string info = ex.Message;
             }
         }
+
+        /// <summary>
+        /// Selecting a row opens the detail of its folio.
+        /// </summary>
+        private void dgTransactions_SelectedCellsChanged(object sender, SelectedCellsChangedEventArgs e)
+        {
+            Models.Transaction? transaction = dgTransactions.SelectedItem as Models.Transaction;
+            if (transaction?.Folio != null)
+            {
+                MainWindow mainWindow = (MainWindow)Window.GetWindow(this);
+                mainWindow.HistoryTransactionDetail(transaction.Folio);
+            }
+        }
     }
 }

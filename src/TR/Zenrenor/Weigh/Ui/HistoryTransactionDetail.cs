@@ -79,8 +79,7 @@ namespace TR.Zenrenor.Weigh.Ui
                 transaction.Folio = item.Folio;
             }
 
-            // The returned task is discarded so the click handler returns without waiting for
-            // printing.
+            // Printing runs on the click's thread; the method returns nothing.
             PrinterRepository.getPrinterByFolio(transaction);
         }
 

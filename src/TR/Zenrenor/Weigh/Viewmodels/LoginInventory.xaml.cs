@@ -45,6 +45,8 @@ namespace TR.Zenrenor.Weigh.Viewmodels
                     Common.Common.createSession(Common.Common.SESSION_ID_USER_PROFILE, responseLogin.data.idUserProfile);
                     Common.Common.createSession(Common.Common.SESSION_USER_EMAIL, responseLogin.data.vEmail);
                     Common.Common.createSession(Common.Common.SESSION_USER_NAME, responseLogin.data.vName);
+                    Common.Common.createSession(Common.Common.SESSION_ID_INVENTORY, Common.Common.ID_ONE.ToString());
+                    Common.Common.createSession(Common.Common.SESSION_ID_WAREHOUSE, Common.Common.ID_ONE.ToString());
                     var mainMenu = new MainWindow();
                     mainMenu.Show();
                     this.Close();
@@ -100,6 +102,7 @@ namespace TR.Zenrenor.Weigh.Viewmodels
                 var ip = Common.Common.GetIPv4Address();
                 vIP.Text = ip;
                 vPort.Text = "8888";
+                Common.Common.MODE_LOCAL = true;
                 vPort.IsEnabled = false;
                 vIP.IsEnabled = false;
             }

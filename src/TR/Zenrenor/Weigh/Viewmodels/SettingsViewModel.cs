@@ -14,6 +14,7 @@ using System.Windows;
 using System.Windows.Input;
 using TR.Zenrenor.Weigh.Common;
 using TR.Zenrenor.Weigh.Models;
+using TR.Zenrenor.Weigh.Repositories;
 using TR.Zenrenor.Weigh.Services;
 using System.Linq;
 
@@ -484,7 +485,7 @@ namespace TR.Zenrenor.Weigh.Viewmodels
                 serialPortSettings = JsonConvert.DeserializeObject<APSerialPortSettings>(json);
             }
         }
-        private void SaveSettings()
+        private async void SaveSettings()
         {
             // This check runs before the tested check, so a missing field is reported even after a
             // successful test.
@@ -499,6 +500,25 @@ namespace TR.Zenrenor.Weigh.Viewmodels
                 return;
             }
             CreateFileCommunication();
+            // The storer's weighing screen reads the device configuration from the settings store.
+            await SettingRepository.save(new DeviceConfiguration
+            {
+                idDeviceConfiguration = Common.Common.ID_ONE,
+                idCommunicationType = Common.Common.ID_COMMUNICATION_TYPE_SERIAL,
+                vName = SelectedPortName.Name,
+                vPortName = SelectedPortName.Name,
+                iBaudRate = int.Parse(SelectedBaudRate.Name),
+                iParity = SelectedParity.Id,
+                iDataBits = int.Parse(SelectedDataBit.Name),
+                iStopBits = SelectedStopBit.Id,
+                iHandshake = SelectedHandshake.Id,
+                vIp = string.Empty,
+                iPort = Common.Common.PORT_DEFAULT_SCALE,
+                vEndControl = Common.Common.ENDCONTROL_DEFAULT_SCALE,
+                iStatus = Common.Common.STATUS_SUCCESS,
+                dtCreation = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+                dtLastUpdate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")
+            });
             ShowAlert(Language.getInfo("message_save_successfully"));
         }
 
