@@ -23,16 +23,13 @@ namespace TR.Zenrenor.Weigh.Viewmodels
         private PhysicalInventoryAuditoryAccounting _selectedItem;
         public ICommand SendCommand { get; }
         public ICommand RefreshDataCommand { get; }
-        /// <summary>
-        /// The setter raises a change for the list property, not for SelectedItem itself.
-        /// </summary>
         public PhysicalInventoryAuditoryAccounting SelectedItem 
         { 
             get => _selectedItem;
             set
             {
                 _selectedItem = value;
-                OnPropertyChanged(nameof(PhysicalInventoriesAuditoriesAccounting));
+                OnPropertyChanged(nameof(SelectedItem));
             }
         }
         public ObservableCollection<PhysicalInventoryAuditoryAccounting> _physicalInventoriesAuditoriesAccounting { get; set; }

@@ -180,9 +180,7 @@ namespace TR.Zenrenor.Weigh.Viewmodels
             set
             {
                 _selectedTare = value;
-                // Raises the notification under the field's name, "_selectedTare", not
-                // "SelectedTare".
-                OnPropertyChanged("_selectedTare");
+                OnPropertyChanged("SelectedTare");
             }
         }
 

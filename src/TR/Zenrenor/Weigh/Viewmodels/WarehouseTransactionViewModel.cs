@@ -494,7 +494,7 @@ public class WarehouseTransactionViewModel : BaseViewModel
         set
         {
             _selectedTare = value;
-            OnPropertyChanged("_selectedTare");
+            OnPropertyChanged("SelectedTare");
             SelectedTareDetail();
         }
     }
