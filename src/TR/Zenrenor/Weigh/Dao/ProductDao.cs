@@ -376,7 +376,7 @@ namespace TR.Zenrenor.Weigh.Dao
         public static async Task<int> import(string path, string name)
         {
             var request = new RestRequest(Common.Common.getUrlService(Common.Common.API_POST_PRODUCTS_IMPORT), Method.Post);
-            request.AddFile("file", path, name);
+            request.AddFile("file", System.IO.File.ReadAllBytes(path), name);
             var response = JsonConvert.DeserializeObject<ResponseData>(execute(request));
             return response?.code == Common.Common.CODE_SUCCESS && int.TryParse(response.data, out int count) ? count : 0;
         }
