@@ -178,6 +178,7 @@ namespace TR.Zenrenor.Weigh.Viewmodels
         {
             refresh();
             RefreshDataCommand = new RelayCommand(RefreshData);
+            SendCommand = new RelayCommandB<PhysicalInventoryAuditoryAccounting>(Send, item => item != null);
             _dialogAlert = dialogAlert;
         }
         private void RefreshData()
