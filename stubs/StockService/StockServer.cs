@@ -143,7 +143,7 @@ namespace StockService
                     if (at(2) == "export") return Export(request, "products", ProductsCsv(int.Parse(at(3) ?? "1")));
                     if (method == "GET" && at(2) == null) return Reply(SUCCESS, "Products were retrieved", new JArray(products.Where(p => Matches(p, "idInventory", request.QueryString["inventoryId"]) && Matches(p, "idWarehouse", request.QueryString["warehouseId"]))));
                     if (method == "GET") return Find(products, "idProduct", at(2)) is JObject product ? Reply(SUCCESS, "Product was found", product) : Reply(ERROR, "Product was not found");
-                    if (method == "POST" || method == "PUT") return Reply(SUCCESS, "Product was saved", SaveProduct(at(2), ReadJson(request))["idProduct"]);
+                    if (method == "POST" || method == "PUT") return SaveProduct(at(2), ReadJson(request)) is JObject saved ? Reply(SUCCESS, "Product was saved", saved["idProduct"]) : Reply(ERROR, "Product was not found");
                     if (method == "DELETE") return Reply(products.Remove(Find(products, "idProduct", at(2))) ? SUCCESS : ERROR, "Product was deleted");
                     break;
                 case "folios":
@@ -260,6 +260,8 @@ namespace StockService
         private JObject SaveProduct(string id, JObject body)
         {
             var product = id == null ? products.FirstOrDefault(p => (string)p["vCode"] == (string)body["vCode"]) : Find(products, "idProduct", id);
+            if (product == null && id != null)
+                return null;
             if (product == null)
             {
                 int productId = NextId("product");

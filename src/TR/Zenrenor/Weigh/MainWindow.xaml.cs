@@ -846,6 +846,8 @@ namespace TR.Zenrenor.Weigh
             txtFolios.Text = Common.Language.getInfo("title_history");
             txtProducts.Text = Common.Language.getInfo("title_products");            
             txtTares.Text = Common.Language.getInfo("title_tares");
+            txtInventories.Text = Common.Language.getInfo("title_inventories");
+            txtWarehouses.Text = Common.Language.getInfo("title_warehouses");
             txtPhysicalInventory.Text = Common.Language.getInfo("title_physical_inventory");            
             txtUsers.Text = Common.Language.getInfo("title_users");
             txtSettings.Text = Common.Language.getInfo("title_settings");

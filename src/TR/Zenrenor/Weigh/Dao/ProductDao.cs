@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using RestSharp;
 using System.Globalization;
 using System.IO;
-using System.Net;
 using TR.Zenrenor.Weigh.Common;
 using TR.Zenrenor.Weigh.Models;
 using TR.Zenrenor.Weigh.Repositories;
@@ -223,13 +222,20 @@ namespace TR.Zenrenor.Weigh.Dao
                 execute(request);
                 return;
             }
-            using (var connection = open())
+            try
             {
-                var command = new SqliteCommand("UPDATE tcProduct SET fTheoreticalWeight = $fTheoreticalWeight, dtLastUpdate = $dtLastUpdate WHERE idProduct = $idProduct;", connection);
-                command.Parameters.AddWithValue("$fTheoreticalWeight", product.fTheoreticalWeight);
-                command.Parameters.AddWithValue("$dtLastUpdate", now());
-                command.Parameters.AddWithValue("$idProduct", product.idProduct);
-                command.ExecuteNonQuery();
+                using (var connection = open())
+                {
+                    var command = new SqliteCommand("UPDATE tcProduct SET fTheoreticalWeight = $fTheoreticalWeight, dtLastUpdate = $dtLastUpdate WHERE idProduct = $idProduct;", connection);
+                    command.Parameters.AddWithValue("$fTheoreticalWeight", product.fTheoreticalWeight);
+                    command.Parameters.AddWithValue("$dtLastUpdate", now());
+                    command.Parameters.AddWithValue("$idProduct", product.idProduct);
+                    command.ExecuteNonQuery();
+                }
+            }
+            catch (Exception)
+            {
+                // Like the other writes without a reply, a failure leaves the stored weight as it was.
             }
         }
 
@@ -433,10 +439,6 @@ namespace TR.Zenrenor.Weigh.Dao
             try
             {
                 return new RestClient().Execute(request).Content;
-            }
-            catch (WebException)
-            {
-                return Common.Common.requestErrorConnection();
             }
             catch (Exception)
             {

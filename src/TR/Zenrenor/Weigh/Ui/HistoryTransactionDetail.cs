@@ -22,6 +22,11 @@ namespace TR.Zenrenor.Weigh.Ui
         public HistoryTransactionDetail()
         {
             InitializeComponent();
+
+            txtFolio.Header = Common.Language.getInfo("general_folio");
+            txtCode.Header = Common.Language.getInfo("general_code");
+            txtNetWeight.Header = Common.Language.getInfo("general_net_weight");
+            txtTotalPieces.Header = Common.Language.getInfo("general_pieces");
         }
         /// <summary>
         /// Shows the lines of one folio. It fetches the full folio list and keeps only entries
