@@ -34,6 +34,7 @@ namespace AP.Data.Transfer.Controllers
         private SerialPort serialPort;
         private bool validating;
         private System.Threading.Timer validateTimer;
+        private SynchronizationContext validateContext;
 
         public event EventHandler<APSerialPortDataEventArgs> NewSerialPortDataRecieved;
         public event APCommunicationSignal.ScaleStatus OnScaleStatus;
@@ -44,14 +45,26 @@ namespace AP.Data.Transfer.Controllers
         public event Action<APScale> OnOldFirmware;
         public event Action<string> OnNotScale;
 
+        /// <summary>Opens the port; a port that cannot be opened is reported through OnCheckNetwork.</summary>
         public void Sync()
         {
-            Open();
+            try
+            {
+                Open();
+            }
+            catch (Exception ex)
+            {
+                OnCheckNetwork?.Invoke(ex.Message);
+            }
         }
 
-        /// <summary>Sends the weight command: a weight in the answer means a scale, anything else (or silence) does not.</summary>
+        /// <summary>
+        /// Sends the weight command: a weight in the answer means a scale, anything else (or silence) does not.
+        /// The result is raised on the synchronization context that called Validate.
+        /// </summary>
         public void Validate()
         {
+            validateContext = SynchronizationContext.Current;
             try
             {
                 Open();
@@ -66,9 +79,18 @@ namespace AP.Data.Transfer.Controllers
             Write(COMMAND_WEIGHT);
         }
 
+        /// <summary>Opens the port when it is not open, then sends the command; trouble is reported through OnCheckNetwork.</summary>
         public void Write(char command)
         {
-            serialPort?.Write(command.ToString());
+            try
+            {
+                Open();
+                serialPort.Write(command.ToString());
+            }
+            catch (Exception ex)
+            {
+                OnCheckNetwork?.Invoke(ex.Message);
+            }
         }
 
         public void Disconnect()
@@ -89,6 +111,7 @@ namespace AP.Data.Transfer.Controllers
             if (serialPort != null && serialPort.IsOpen)
                 return;
             var settings = APSerialPortSettings.Load();
+            serialPort?.Dispose();
             serialPort = new SerialPort(settings.portName)
             {
                 BaudRate = int.Parse(settings.baudRate),
@@ -133,10 +156,17 @@ namespace AP.Data.Transfer.Controllers
                 return;
             validating = false;
             validateTimer?.Dispose();
-            if (scale != null && scale.weight != "")
-                OnOldFirmware?.Invoke(scale);
+            void raise()
+            {
+                if (scale != null && scale.weight != "")
+                    OnOldFirmware?.Invoke(scale);
+                else
+                    OnNotScale?.Invoke(scale?.message ?? "No answer");
+            }
+            if (validateContext != null)
+                validateContext.Post(_ => raise(), null);
             else
-                OnNotScale?.Invoke(scale?.message ?? "No answer");
+                raise();
         }
     }
 }

@@ -344,8 +344,8 @@ namespace TR.Zenrenor.Weigh
 
         public void PhysicalInventoryAuditory()
         {
-            // The success message from creation is still open in the shared dialog host, so it is
-            // closed before switching to the audit view.
+            // The creation panel is still open in the shared dialog host, so it is closed before
+            // switching to the audit view.
             dgContent.IsOpen = false;
             ChangeTitle(Common.Language.getInfo("title_physical_inventory"));
             hideButtonAndForms();
@@ -722,11 +722,12 @@ namespace TR.Zenrenor.Weigh
 
             if (response?.code == Common.Common.CODE_SUCCESS)
             {
-                showMessage(Common.Language.getInfo("message_inventory_was_created_successfully"));
                 // The new audit's id is not taken from the create response. It is looked up again
                 // from the list of active audits and stored globally before the audit view opens.
                 Common.Common.ID_PHYSICAL_INVENTORY = await GetInventoryAuditory();
                 PhysicalInventoryAuditory();
+                // Shown after the audit view opens, because opening a view hides the message.
+                showMessage(Common.Language.getInfo("message_inventory_was_created_successfully"));
             }
             else if (response?.code == Common.Common.CODE_AUDITORY_IN_PROGRESS)
                 showMessage(string.Format(Common.Language.getInfo("message_inventory_can_not_be_created_inventory_in_proccess"), "\n"));

@@ -22,20 +22,27 @@ namespace TR.Zenrenor.Weigh.Ui
         }
 
         /// <summary>
-        /// A null response or a non-success code leaves the totals and the grid empty.
+        /// A failed request, a null response or a non-success code leaves the totals and the grid empty.
         /// </summary>
         public async void LoadInfo()
         {
-            ResponseDataGeneric<Totals>? totals = JsonConvert.DeserializeObject<ResponseDataGeneric<Totals>>(await DashboardRepository.totals());
-            if (totals?.code == Common.Common.CODE_SUCCESS)
+            try
             {
-                iTotalProducts.Text = totals.data.iTotalProducts;
-                iTotalTransactions.Text = totals.data.iTotalTransactions;
-                iTotalFolios.Text = totals.data.iTotalFolios;
-            }
+                ResponseDataGeneric<Totals>? totals = JsonConvert.DeserializeObject<ResponseDataGeneric<Totals>>(await DashboardRepository.totals());
+                if (totals?.code == Common.Common.CODE_SUCCESS)
+                {
+                    iTotalProducts.Text = totals.data.iTotalProducts;
+                    iTotalTransactions.Text = totals.data.iTotalTransactions;
+                    iTotalFolios.Text = totals.data.iTotalFolios;
+                }
 
-            ResponseDataGeneric<List<Models.Dashboard>>? products = JsonConvert.DeserializeObject<ResponseDataGeneric<List<Models.Dashboard>>>(await DashboardRepository.dashboards());
-            dgProducts.ItemsSource = products?.code == Common.Common.CODE_SUCCESS ? products.data : null;
+                ResponseDataGeneric<List<Models.Dashboard>>? products = JsonConvert.DeserializeObject<ResponseDataGeneric<List<Models.Dashboard>>>(await DashboardRepository.dashboards());
+                dgProducts.ItemsSource = products?.code == Common.Common.CODE_SUCCESS ? products.data : null;
+            }
+            catch (Exception ex)
+            {
+                string message = ex.Message;
+            }
         }
 
         public void loadLanguage()

@@ -271,9 +271,7 @@ namespace TR.Zenrenor.Weigh.Ui
         {
             try
             {
-                // The id is used directly as a list index. Index 1 selects "Tornilleria", which
-                // has id 2, so the id and the index are off by one.
-                cbxCategory.SelectedIndex = idCategory;
+                cbxCategory.SelectedIndex = idCategory - 1;
                 cbxInventory.SelectedIndex = idInventory;
                 if (_tares != null)
                 {

@@ -50,6 +50,11 @@ namespace TR.Zenrenor.Weigh.Ui
 
         private void dgProducts_SelectedCellsChanged(object sender, SelectedCellsChangedEventArgs e)
         {
+            // A click on the tick cell marks the row for the Delete action and does not open it.
+            if (dgProducts.CurrentColumn == HeaderCheck)
+            {
+                return;
+            }
             // The cast assumes the hosting window is MainWindow, and it runs before the try, so
             // any other host throws outside the handler.
             MainWindow mainWindow = (MainWindow)Window.GetWindow(this);

@@ -196,8 +196,7 @@ namespace TR.Zenrenor.Weigh.Viewmodels
             // none is active or loading fails.
             Common.Common.ID_PHYSICAL_INVENTORY = await GetInventoryAuditory();
             allPhysicalInventoriesAuditoriesAccounting = GetPhysicalInventoryAuditoryAccounting();
-            // .Result blocks on the item request, which throws here when the request or parsing
-            // fails, since that method has no catch.
+            // .Result blocks on the item request; a failed request or parse gives an empty list.
             _physicalInventoriesAuditoriesAccounting = new ObservableCollection<PhysicalInventoryAuditoryAccounting>(allPhysicalInventoriesAuditoriesAccounting.Result.ToList());
             // Validated items and items without a product name are hidden; the totals below still
             // count every item received.
@@ -221,23 +220,31 @@ namespace TR.Zenrenor.Weigh.Viewmodels
             FilterText = string.Empty;
         }
         /// <summary>
-        /// Unlike the other loaders this has no catch, so a failed request surfaces where .Result
-        /// is read.
+        /// Like the other loaders, a failed request or parse returns an empty list.
         /// </summary>
         private static async Task<List<PhysicalInventoryAuditoryAccounting>> GetPhysicalInventoryAuditoryAccounting()
         {
-
-            string response = await PhysicalInventoryRepository.physicalInventoriesAuditories();
-            ResponseDataGeneric<List<PhysicalInventoryAuditoryAccounting>> data = JsonConvert.DeserializeObject<ResponseDataGeneric<List<PhysicalInventoryAuditoryAccounting>>>(response);
-
-            if (data?.code == Common.Common.CODE_SUCCESS)
+            try
             {
 
-                return data.data;
+                string response = await PhysicalInventoryRepository.physicalInventoriesAuditories();
+                ResponseDataGeneric<List<PhysicalInventoryAuditoryAccounting>> data = JsonConvert.DeserializeObject<ResponseDataGeneric<List<PhysicalInventoryAuditoryAccounting>>>(response);
+
+                if (data?.code == Common.Common.CODE_SUCCESS)
+                {
+
+                    return data.data;
+
+                }
+                else
+                {
+                    return new List<PhysicalInventoryAuditoryAccounting>();
+                }
 
             }
-            else
+            catch (Exception exc)
             {
+                string exception = exc.Message;
                 return new List<PhysicalInventoryAuditoryAccounting>();
             }
         }

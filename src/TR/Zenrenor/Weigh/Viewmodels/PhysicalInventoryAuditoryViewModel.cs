@@ -373,6 +373,9 @@ namespace TR.Zenrenor.Weigh.Viewmodels
                     // Resolves the chosen name to an absolute path for the download target.
                     var path = System.IO.Path.GetFullPath(saveFileDialog1.FileName);
                     System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Hand;
+                    // The menu is shown before the alert, because showing a screen hides the
+                    // alert's panel.
+                    showInventoriesMenu();
                     if (data?.code == Common.Common.CODE_SUCCESS)
                     {
                         Models.TransactionsExportResponse transactions = JsonConvert.DeserializeObject<Models.TransactionsExportResponse>(response);
@@ -390,8 +393,10 @@ namespace TR.Zenrenor.Weigh.Viewmodels
                         ShowAlert(Language.getInfo("message_inventory_exported_error"));
                     }
                 }
-                // Runs after both a saved and a cancelled dialog.
-                showInventoriesMenu();
+                else
+                {
+                    showInventoriesMenu();
+                }
             }
             catch (Exception e)
             {
