@@ -16,8 +16,37 @@ namespace TR.Zenrenor.Weigh.Viewmodels;
 public class TaresViewModel : BaseViewModel
 {
     #region properties
+    private string _txtTxtSeach = Language.getInfo("general_search");
+    public string TxtSeach
+    {
+        get
+        {
+            return this._txtTxtSeach;
+        }
+        set
+        {
+            this._txtTxtSeach = value;
+            this.OnPropertyChanged("TxtSeach");
+        }
+    }
+
+    private string _txtTxtNew = Language.getInfo("general_new");
+    public string TxtNew
+    {
+        get
+        {
+            return this._txtTxtNew;
+        }
+        set
+        {
+            this._txtTxtNew = value;
+            this.OnPropertyChanged("TxtNew");
+        }
+    }
+
     public Task<List<Tare>> allTares { get; set; }
     public ObservableCollection<Tare> _tares { get; set; }
+    public string _taresFound { get; set; }
 
     private ObservableCollection<Tare> _filteredTares;
     public ObservableCollection<Tare> Tares
@@ -42,10 +71,12 @@ public class TaresViewModel : BaseViewModel
         }
     }
 
-    private string _taresFound;
     public string TaresFound
     {
-        get { return _taresFound; }
+        get
+        {
+            return _taresFound;
+        }
         set
         {
             _taresFound = value;
@@ -59,7 +90,7 @@ public class TaresViewModel : BaseViewModel
         allTares = GetTares();
         _tares = new ObservableCollection<Tare>(allTares.Result.ToList());
         _filteredTares = new ObservableCollection<Tare>(_tares.Take(200));
-        TaresFound = MessageTaresFound(_filteredTares.Count, _tares.Count);
+        TaresFound = MessageTaresFound(_filteredTares.Count, allTares.Result.Count);
     }
 
     #region methods
@@ -78,18 +109,32 @@ public class TaresViewModel : BaseViewModel
 
     private void ApplyFilter()
     {
-        if (string.IsNullOrEmpty(_filterText))
+        try
         {
-            Tares = new ObservableCollection<Tare>(_tares.Take(200));
+            if (_tares == null)
+            {
+                return;
+            }
+
+            if (string.IsNullOrEmpty(_filterText))
+            {
+                Tares = new ObservableCollection<Tare>(_tares.Take(200));
+            }
+            else
+            {
+                var filteredItems = _tares.Where(i => i.vDescription != null && i.vSize != null && i.fTare != null).ToList()
+                    .Where(i => i.vDescription.Contains(_filterText, StringComparison.OrdinalIgnoreCase) ||
+                                i.vSize.Contains(_filterText, StringComparison.OrdinalIgnoreCase) ||
+                                i.fTare.Contains(_filterText, StringComparison.OrdinalIgnoreCase)
+                                ).ToList();
+                Tares = new ObservableCollection<Tare>(filteredItems);
+            }
+            TaresFound = MessageTaresFound(Tares.Count, allTares.Result.Count);
         }
-        else
+        catch (Exception ex)
         {
-            Tares = new ObservableCollection<Tare>(_tares.Where(i =>
-                (i.vDescription ?? "").Contains(_filterText, StringComparison.OrdinalIgnoreCase) ||
-                (i.vSize ?? "").Contains(_filterText, StringComparison.OrdinalIgnoreCase) ||
-                (i.fTare ?? "").Contains(_filterText, StringComparison.OrdinalIgnoreCase)));
+            string error = ex.Message;
         }
-        TaresFound = MessageTaresFound(Tares.Count, _tares.Count);
     }
 
     private string MessageTaresFound(int taresFound, int tares)

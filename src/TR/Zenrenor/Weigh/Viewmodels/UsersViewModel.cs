@@ -16,8 +16,37 @@ namespace TR.Zenrenor.Weigh.Viewmodels;
 public class UsersViewModel : BaseViewModel
 {
     #region properties
+    private string _txtTxtSeach = Language.getInfo("general_search");
+    public string TxtSeach
+    {
+        get
+        {
+            return this._txtTxtSeach;
+        }
+        set
+        {
+            this._txtTxtSeach = value;
+            this.OnPropertyChanged("TxtSeach");
+        }
+    }
+
+    private string _txtTxtNew = Language.getInfo("general_new");
+    public string TxtNew
+    {
+        get
+        {
+            return this._txtTxtNew;
+        }
+        set
+        {
+            this._txtTxtNew = value;
+            this.OnPropertyChanged("TxtNew");
+        }
+    }
+
     public Task<List<User>> allUsers { get; set; }
     public ObservableCollection<User> _users { get; set; }
+    public string _usersFound { get; set; }
 
     private ObservableCollection<User> _filteredUsers;
     public ObservableCollection<User> Users
@@ -42,10 +71,12 @@ public class UsersViewModel : BaseViewModel
         }
     }
 
-    private string _usersFound;
     public string UsersFound
     {
-        get { return _usersFound; }
+        get
+        {
+            return _usersFound;
+        }
         set
         {
             _usersFound = value;
@@ -59,7 +90,7 @@ public class UsersViewModel : BaseViewModel
         allUsers = GetUsers();
         _users = new ObservableCollection<User>(allUsers.Result.ToList());
         _filteredUsers = new ObservableCollection<User>(_users.Take(200));
-        UsersFound = MessageUsersFound(_filteredUsers.Count, _users.Count);
+        UsersFound = MessageUsersFound(_filteredUsers.Count, allUsers.Result.Count);
     }
 
     #region methods
@@ -78,18 +109,32 @@ public class UsersViewModel : BaseViewModel
 
     private void ApplyFilter()
     {
-        if (string.IsNullOrEmpty(_filterText))
+        try
         {
-            Users = new ObservableCollection<User>(_users.Take(200));
+            if (_users == null)
+            {
+                return;
+            }
+
+            if (string.IsNullOrEmpty(_filterText))
+            {
+                Users = new ObservableCollection<User>(_users.Take(200));
+            }
+            else
+            {
+                var filteredItems = _users.Where(i => i.vName != null && i.vEmail != null && i.vProfile != null).ToList()
+                    .Where(i => i.vName.Contains(_filterText, StringComparison.OrdinalIgnoreCase) ||
+                                i.vEmail.Contains(_filterText, StringComparison.OrdinalIgnoreCase) ||
+                                i.vProfile.Contains(_filterText, StringComparison.OrdinalIgnoreCase)
+                                ).ToList();
+                Users = new ObservableCollection<User>(filteredItems);
+            }
+            UsersFound = MessageUsersFound(Users.Count, allUsers.Result.Count);
         }
-        else
+        catch (Exception ex)
         {
-            Users = new ObservableCollection<User>(_users.Where(i =>
-                (i.vName ?? "").Contains(_filterText, StringComparison.OrdinalIgnoreCase) ||
-                (i.vEmail ?? "").Contains(_filterText, StringComparison.OrdinalIgnoreCase) ||
-                (i.vProfile ?? "").Contains(_filterText, StringComparison.OrdinalIgnoreCase)));
+            string error = ex.Message;
         }
-        UsersFound = MessageUsersFound(Users.Count, _users.Count);
     }
 
     private string MessageUsersFound(int usersFound, int users)

@@ -858,7 +858,7 @@ public class WarehouseTransactionViewModel : BaseViewModel
 
     /// <summary>
     /// The checks run in order: weight per piece, then product, then tare. Each one shows its
-    /// alert, and the first two stop there.
+    /// alert and stops the save.
     /// </summary>
     private async void Save()
     {
@@ -890,7 +890,6 @@ public class WarehouseTransactionViewModel : BaseViewModel
                 pieces = Pieces.ToString(),
                 tare = SelectedTare.fTare
             });
-            _dialogAlert.showInventories();
             return;
         }
 
@@ -908,7 +907,14 @@ public class WarehouseTransactionViewModel : BaseViewModel
             transaction.TransactionId = Common.Common.ID_ZERO;
             transaction.UserId = Common.Common.ID_USER_DEFAULT;
             transaction.ProductId = IdProduct;
-            transaction.TransactionType = (IsOutput ? Common.Common.TRANSACTION_TYPE_OUTPUT : Common.Common.TRANSACTION_TYPE_INPUT).ToString();
+            if (IsOutput)
+            {
+                transaction.TransactionType = Common.Common.TRANSACTION_TYPE_OUTPUT.ToString();
+            }
+            else
+            {
+                transaction.TransactionType = Common.Common.TRANSACTION_TYPE_INPUT.ToString();
+            }
             transaction.Weight = float.Parse(Weight ?? "0");
             transaction.Tare = float.Parse(SelectedTare.fTare);
             transaction.NetWeight = float.Parse(NetWeight ?? "0");
@@ -921,7 +927,14 @@ public class WarehouseTransactionViewModel : BaseViewModel
             transaction.LastUpdate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
             Response response = JsonConvert.DeserializeObject<Response>(await TransactionRepository.save(transaction));
-            ShowAlert(Language.getInfo(response?.code == Common.Common.CODE_SUCCESS ? "message_save_successfully" : "message_not_save"));
+            if (response?.code == Common.Common.CODE_SUCCESS)
+            {
+                ShowAlert(Language.getInfo("message_save_successfully"));
+            }
+            else
+            {
+                ShowAlert(Language.getInfo("message_not_save"));
+            }
         }
         catch (Exception)
         {
