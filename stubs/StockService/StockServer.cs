@@ -272,7 +272,7 @@ namespace StockService
                 };
                 products.Add(product);
             }
-            foreach (var field in new[] { "vCode", "vDescription", "fTheoreticalWeight", "fThickness", "fWidth", "fHeight", "idTare", "idProductType", "idBusinessUnit", "iCategory", "idWarehouse" })
+            foreach (var field in new[] { "vCode", "vDescription", "fTheoreticalWeight", "fThickness", "fWidth", "fHeight", "idTare", "idProductType", "idBusinessUnit", "iCategory", "idWarehouse", "idFile" })
                 if (body[field] != null)
                     product[field] = (string)body[field];
             if (body["vName"] != null)

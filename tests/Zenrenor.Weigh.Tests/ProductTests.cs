@@ -18,7 +18,7 @@ namespace Zenrenor.Weigh.Tests
 
         private static Product NewProduct(string code, string name) => new Product
         {
-            idProduct = "0", vCode = code, vName = name, fTheoreticalWeight = "0.25", vDescription = "steel", idTare = "1",
+            idProduct = "0", vCode = code, vName = name, fTheoreticalWeight = "0.25", vDescription = "steel", idTare = "1", idFile = "3",
             InventoryId = "1", InventoryItemId = "0", QuantityAvailable = "12", QuantityOnHand = "10"
         };
 
@@ -36,6 +36,7 @@ namespace Zenrenor.Weigh.Tests
             Assert.Equal("Plate", detail.vProductName);
             Assert.Equal("10", detail.iQuantityOnHand);
             Assert.Equal("1", detail.idInventory);
+            Assert.Equal("3", detail.idFile);
 
             listed.IsChecked = true;
             Assert.Equal(Common.CODE_SUCCESS, JsonConvert.DeserializeObject<Response>(await ProductRepository.delete(new List<ProductList> { listed })).code);

@@ -33,6 +33,7 @@ namespace Zenrenor.Weigh.Tests
         public void PasswordsAreStoredAsLowerCaseMd5Hex()
         {
             Assert.Equal("5f4dcc3b5aa765d61d8327deb882cf99", Validation.CreateMD5("password"));
+            Assert.NotEqual(Validation.CreateMD5("Año12345"), Validation.CreateMD5("Aéo12345"));
         }
     }
 }

@@ -285,9 +285,9 @@ namespace TR.Zenrenor.Weigh.Common
             // Use input string to calculate MD5 hash
             using (MD5 md5 = System.Security.Cryptography.MD5.Create())
             {
-                // ASCII encoding turns each non-ASCII character into '?', so different inputs can
-                // hash the same.
-                byte[] inputBytes = System.Text.Encoding.ASCII.GetBytes(input);
+                // UTF-8 keeps each non-ASCII character apart and gives the same bytes as ASCII for
+                // every ASCII password, so hashes already stored still match.
+                byte[] inputBytes = System.Text.Encoding.UTF8.GetBytes(input);
 
                 #pragma warning disable SYSLIB0021
 

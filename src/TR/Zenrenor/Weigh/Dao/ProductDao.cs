@@ -448,7 +448,7 @@ namespace TR.Zenrenor.Weigh.Dao
                 connection.Open();
                 var command = new SqliteCommand("SELECT tcProduct.idProduct,tcProduct.vCode,tcProduct.vName,tcProduct.fTheoreticalWeight,tcProduct.vDescription,tcProduct.dtCreation," +
                     "tcProduct.idTare,tcProduct.fThickness,tcProduct.fWidth,tcProduct.fHeight,tcProduct.idWarehouse,tcProduct.iCategory,tcProduct.idProductType,tcProduct.idBusinessUnit," +
-                    "TdInventoryItems.InventoryItemId,TdInventoryItems.InventoryId,TdInventoryItems.QuantityAvailable,TdInventoryItems.QuantityOnHand " +
+                    "tcProduct.idFile,TdInventoryItems.InventoryItemId,TdInventoryItems.InventoryId,TdInventoryItems.QuantityAvailable,TdInventoryItems.QuantityOnHand " +
                     "FROM tcProduct LEFT JOIN TdInventoryItems ON TdInventoryItems.ProductId = tcProduct.idProduct WHERE tcProduct.idProduct = $idProduct;", connection);
                 command.Parameters.AddWithValue("$idProduct", id);
                 var data = command.ExecuteReader();
@@ -471,6 +471,7 @@ namespace TR.Zenrenor.Weigh.Dao
                         iCategory = data["iCategory"].ToString(),
                         idProductType = data["idProductType"].ToString(),
                         idBusinessUnit = data["idBusinessUnit"].ToString(),
+                        idFile = data["idFile"].ToString(),
                         idInventoryItem = data["InventoryItemId"].ToString(),
                         InventoryItemId = data["InventoryItemId"].ToString(),
                         idInventory = data["InventoryId"].ToString(),

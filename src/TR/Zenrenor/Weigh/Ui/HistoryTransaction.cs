@@ -48,7 +48,7 @@ namespace TR.Zenrenor.Weigh.Ui
             }
             catch (Exception ex)
             {
-                string info = ex.Message;
+                ((MainWindow)Window.GetWindow(this))?.showMessage(Common.Language.getInfo("message_error_load_information"));
             }
         }
 

@@ -25,8 +25,8 @@ namespace TR.Zenrenor.Weigh.Ui
         }
 
         /// <summary>
-        /// Rebuilds the inventory grid from the repository. A null response or a non-success code
-        /// leaves the grid empty.
+        /// Rebuilds the inventory grid from the repository. A failed request, a null response or a
+        /// non-success code leaves the grid empty.
         /// </summary>
         public async void LoadInfo()
         {
@@ -35,23 +35,30 @@ namespace TR.Zenrenor.Weigh.Ui
             dgInventories.ItemsSource = null;
             dgInventories.Items.Clear();
 
-            ResponseDataGeneric<List<Inventory>>? dataResultAp = JsonConvert.DeserializeObject<ResponseDataGeneric<List<Inventory>>>(await InventoryRepository.inventories());
-
-            if (dataResultAp?.code == Common.Common.CODE_SUCCESS)
+            try
             {
-                _inventories = new ObservableCollection<Inventory>(dataResultAp.data);
+                ResponseDataGeneric<List<Inventory>>? dataResultAp = JsonConvert.DeserializeObject<ResponseDataGeneric<List<Inventory>>>(await InventoryRepository.inventories());
 
-                foreach (Inventory item in _inventories)
+                if (dataResultAp?.code == Common.Common.CODE_SUCCESS)
                 {
-                    // The columns bind only InventoryName and LastUpdate. InventoryId is carried
-                    // for the selection handler.
-                    dgInventories.Items.Add(new Inventory
+                    _inventories = new ObservableCollection<Inventory>(dataResultAp.data);
+
+                    foreach (Inventory item in _inventories)
                     {
-                        InventoryId = item.InventoryId,
-                        InventoryName = item.InventoryName,
-                        LastUpdate = item.LastUpdate,
-                    });
+                        // The columns bind only InventoryName and LastUpdate. InventoryId is carried
+                        // for the selection handler.
+                        dgInventories.Items.Add(new Inventory
+                        {
+                            InventoryId = item.InventoryId,
+                            InventoryName = item.InventoryName,
+                            LastUpdate = item.LastUpdate,
+                        });
+                    }
                 }
+            }
+            catch (Exception ex)
+            {
+                string message = ex.Message;
             }
         }
 

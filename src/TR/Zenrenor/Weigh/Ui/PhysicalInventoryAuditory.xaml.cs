@@ -51,8 +51,8 @@ namespace TR.Zenrenor.Weigh.Ui
         }
 
         /// <summary>
-        /// Declining and accepting differ only in which view model method they call; both silently
-        /// swallow any failure.
+        /// Declining and accepting differ only in which view model method they call; both show a
+        /// failure as a send error.
         /// </summary>
         private void Declined_Click(object sender, RoutedEventArgs e)
         {
@@ -72,8 +72,7 @@ namespace TR.Zenrenor.Weigh.Ui
             }
             catch (Exception ex)
             {
-
-                _ = ex.Message;
+                _dialogAlert.showSimpleDialogAlert(Common.Language.getInfo("message_error_send_information"));
             }
 
         }
@@ -92,8 +91,7 @@ namespace TR.Zenrenor.Weigh.Ui
             }
             catch (Exception ex)
             {
-
-                _ = ex.Message;
+                _dialogAlert.showSimpleDialogAlert(Common.Language.getInfo("message_error_send_information"));
             }
         }
 

@@ -64,8 +64,7 @@ namespace TR.Zenrenor.Weigh.Ui
             }
             catch (Exception ex)
             {
-
-                _ = ex.Message;
+                _dialogAlert.showSimpleDialogAlert(Common.Language.getInfo("message_error_send_information"));
             }
 
         }
@@ -103,8 +102,7 @@ namespace TR.Zenrenor.Weigh.Ui
             }
             catch (Exception ex)
             {
-
-                _ = ex.Message;
+                _dialogAlert.showSimpleDialogAlert(Common.Language.getInfo("message_error_load_information"));
             }
         }
     }

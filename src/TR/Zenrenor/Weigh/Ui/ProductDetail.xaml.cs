@@ -53,6 +53,7 @@ namespace TR.Zenrenor.Weigh.Ui
         public string vPathBitMap = "";
         public int idProductSave = Common.Common.ID_ZERO;
         private int idInventoryItem;
+        private int idFileSave = Common.Common.ID_FILE_TYPE_DEFAULT;
 
         public ProductDetail()
         {
@@ -135,6 +136,7 @@ namespace TR.Zenrenor.Weigh.Ui
             vHeight.Text = "0";
             vDescription.Text = string.Empty;
             vImage = string.Empty;
+            idFileSave = Common.Common.ID_FILE_TYPE_DEFAULT;
             iQuantityAvailable.Text = "0";
             iQuantityOnHand.Text = "0";
             IsEnable(true);
@@ -188,12 +190,11 @@ namespace TR.Zenrenor.Weigh.Ui
                 iQuantityAvailable.Text = responseProductDetail.data.iQuantityAvailable != null ? responseProductDetail.data.iQuantityAvailable : Common.Common.ID_ZERO.ToString();
                 iQuantityOnHand.Text = responseProductDetail.data.iQuantityOnHand != null ? responseProductDetail.data.iQuantityOnHand : Common.Common.ID_ZERO.ToString();
                 idInventoryItem = responseProductDetail.data.idInventoryItem != null ? Int32.Parse(responseProductDetail.data.idInventoryItem) : Common.Common.ID_ZERO;
+                idFileSave = responseProductDetail.data.idFile != null ? Int32.Parse(responseProductDetail.data.idFile) : Common.Common.ID_FILE_TYPE_DEFAULT;
             }
             // The combo boxes are refilled after the fields are set. SelectCombobox then picks the
-            // product's values.
-            LoadCombobox();
-            // LoadCombobox is async void and is not awaited, so SelectCombobox can run before the
-            // tare list is filled. In that case _tares is still from a previous load or is null.
+            // product's values once the lists are filled.
+            await LoadCombobox();
             SelectCombobox(idCategory, idInventory, idWarehouse, idProductType, idBusinessUnit, idTare);
         }
 
@@ -215,7 +216,7 @@ namespace TR.Zenrenor.Weigh.Ui
         /// Clears and refills every list together with its name-to-id dictionary. The two must stay
         /// in step, because btnNew_Click looks up the id by the selected text.
         /// </summary>
-        public async void LoadCombobox()
+        public async Task LoadCombobox()
         {
             try
             {
@@ -299,7 +300,7 @@ namespace TR.Zenrenor.Weigh.Ui
 
         /// <summary>
         /// Saves the product. If a picture was chosen, a file record is saved first and its id is
-        /// used; otherwise ID_FILE_TYPE_DEFAULT is used. On success the parent's product list is
+        /// used; otherwise the product keeps its file id (ID_FILE_TYPE_DEFAULT for a new one). On success the parent's product list is
         /// shown.
         /// </summary>
         private async void btnNew_Click(object sender, RoutedEventArgs e)
@@ -308,13 +309,12 @@ namespace TR.Zenrenor.Weigh.Ui
             {
                 MainWindow parent = (MainWindow)Window.GetWindow(this);
                 allProducts = GetProducts();
-                // .Result blocks the UI thread until the product list has loaded.
-                _products = new ObservableCollection<ProductList>(this.allProducts.Result.ToList<ProductList>());
+                _products = new ObservableCollection<ProductList>((await this.allProducts).ToList<ProductList>());
                 if (cbxTare.Items.Count > 0)
                 {
                     if (iQuantityAvailable.Text != "" && iQuantityOnHand.Text != "" && cbxTare.Items.Count > 0)
                     {
-                        int idFile = Common.Common.ID_FILE_TYPE_DEFAULT;
+                        int idFile = idFileSave;
 
                         if (vImage != "")
                         {
@@ -330,8 +330,8 @@ namespace TR.Zenrenor.Weigh.Ui
                             idFile = this.fileRepository.getIdFile(addFile);
                         }
 
-                        // Throws if no tare is selected. The catch below swallows it, so nothing
-                        // is saved and no message is shown.
+                        // Throws if no tare is selected. The catch below then shows that nothing
+                        // was saved.
                         int idTareSelected = this.dictionaryTare[cbxTare.SelectedValue.ToString()];
                         string idTareSelectedString = idTareSelected.ToString();
 
@@ -387,7 +387,7 @@ namespace TR.Zenrenor.Weigh.Ui
             }
             catch (Exception ex)
             {
-                string message = ex.Message;
+                ((MainWindow)Window.GetWindow(this)).showMessage(Common.Language.getInfo("message_not_save"));
             }
         }
 

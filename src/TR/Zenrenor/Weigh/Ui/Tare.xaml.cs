@@ -153,43 +153,50 @@ namespace TR.Zenrenor.Weigh.Ui
 
         public async void LoadInfoDetail(int idTare)
         {
-            // There is no try here, so a failed fetch or parse propagates out of this async void
-            // method.
+            // A failed fetch or parse ends in the load error message.
             cbxMaterialType.Items.Clear();
             dictionaryMaterialType.Clear();
-            int idMaterialType = 0;
-            var response = await TareRepository.tareDetail(idTare);
-            TR.Zenrenor.Weigh.Models.ResponseDataGeneric<Models.Tare> tareDetailResponse = JsonConvert.DeserializeObject<TR.Zenrenor.Weigh.Models.ResponseDataGeneric<Models.Tare>>(response);
-            if (tareDetailResponse?.code == Common.Common.CODE_SUCCESS)
+            try
             {
-                vDescription.Text = tareDetailResponse.data.vDescription;
-                // The detail fields are filled only on CODE_SUCCESS; otherwise idMaterialType
-                // stays 0 and the form keeps its earlier text.
-                fTare.Text = tareDetailResponse.data.fTare;
-                vSize.Text = tareDetailResponse.data.vSize;
-                idMaterialType = int.Parse(tareDetailResponse.data.idMaterialType);
-            }
-
-            var material = await MaterialTypeRepository.materialTypes();
-            TR.Zenrenor.Weigh.Models.ResponseDataGeneric<List<TR.Zenrenor.Weigh.Models.MaterialType>> matrialTypes = JsonConvert.DeserializeObject<TR.Zenrenor.Weigh.Models.ResponseDataGeneric<List<TR.Zenrenor.Weigh.Models.MaterialType>>>(material);
-            if (matrialTypes?.code == Common.Common.CODE_SUCCESS)
-            {
-                _materialTypes = new ObservableCollection<TR.Zenrenor.Weigh.Models.MaterialType>(matrialTypes.data);
-                foreach (TR.Zenrenor.Weigh.Models.MaterialType materialType in _materialTypes)
+                int idMaterialType = 0;
+                var response = await TareRepository.tareDetail(idTare);
+                TR.Zenrenor.Weigh.Models.ResponseDataGeneric<Models.Tare> tareDetailResponse = JsonConvert.DeserializeObject<TR.Zenrenor.Weigh.Models.ResponseDataGeneric<Models.Tare>>(response);
+                if (tareDetailResponse?.code == Common.Common.CODE_SUCCESS)
                 {
-                    if (!dictionaryMaterialType.ContainsKey(materialType.vMaterialType))
+                    vDescription.Text = tareDetailResponse.data.vDescription;
+                    // The detail fields are filled only on CODE_SUCCESS; otherwise idMaterialType
+                    // stays 0 and the form keeps its earlier text.
+                    fTare.Text = tareDetailResponse.data.fTare;
+                    vSize.Text = tareDetailResponse.data.vSize;
+                    idMaterialType = int.Parse(tareDetailResponse.data.idMaterialType);
+                }
+
+                var material = await MaterialTypeRepository.materialTypes();
+                TR.Zenrenor.Weigh.Models.ResponseDataGeneric<List<TR.Zenrenor.Weigh.Models.MaterialType>> matrialTypes = JsonConvert.DeserializeObject<TR.Zenrenor.Weigh.Models.ResponseDataGeneric<List<TR.Zenrenor.Weigh.Models.MaterialType>>>(material);
+                if (matrialTypes?.code == Common.Common.CODE_SUCCESS)
+                {
+                    _materialTypes = new ObservableCollection<TR.Zenrenor.Weigh.Models.MaterialType>(matrialTypes.data);
+                    foreach (TR.Zenrenor.Weigh.Models.MaterialType materialType in _materialTypes)
                     {
-                        cbxMaterialType.Items.Add(materialType.vMaterialType);
-                        dictionaryMaterialType.Add(materialType.vMaterialType, Int32.Parse(materialType.idMaterialType));
+                        if (!dictionaryMaterialType.ContainsKey(materialType.vMaterialType))
+                        {
+                            cbxMaterialType.Items.Add(materialType.vMaterialType);
+                            dictionaryMaterialType.Add(materialType.vMaterialType, Int32.Parse(materialType.idMaterialType));
+                        }
                     }
                 }
+                // The first material is selected as a default and then overridden by the loop below
+                // when the stored id matches a name.
+                cbxMaterialType.SelectedIndex = 0;
+                foreach (TR.Zenrenor.Weigh.Models.MaterialType materialType in _materialTypes.Where(p => Int32.Parse(p.idMaterialType) == idMaterialType).ToList())
+                {
+                    cbxMaterialType.SelectedValue = materialType.vMaterialType;
+                }
             }
-            // The first material is selected as a default and then overridden by the loop below
-            // when the stored id matches a name.
-            cbxMaterialType.SelectedIndex = 0;
-            foreach (TR.Zenrenor.Weigh.Models.MaterialType materialType in _materialTypes.Where(p => Int32.Parse(p.idMaterialType) == idMaterialType).ToList())
+            catch (Exception ex)
             {
-                cbxMaterialType.SelectedValue = materialType.vMaterialType;
+                MainWindow win = (MainWindow)Window.GetWindow(this);
+                win.showMessage(Common.Language.getInfo("message_error_load_information"));
             }
             // Description editing is turned off for an existing tare; LoadInfoTare turns it on
             // again for a new one.

@@ -47,7 +47,7 @@ namespace TR.Zenrenor.Weigh.Ui
             }
             catch (Exception ex)
             {
-                string error = ex.Message;
+                ((MainWindow)Window.GetWindow(this))?.showMessage(Common.Language.getInfo("message_error_load_information"));
             }
         }
 

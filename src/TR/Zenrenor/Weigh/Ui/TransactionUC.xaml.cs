@@ -54,7 +54,7 @@ namespace TR.Zenrenor.Weigh.Ui
             {
                 // Lists and the product map are cleared before refilling, so reloading does not
                 // duplicate entries.
-                ClearInfoProduct();
+                await ClearInfoProduct();
                 cbxCode.Items.Clear();
                 cbxTare.Items.Clear();
                 dictionaryProduct.Clear();
@@ -64,9 +64,9 @@ namespace TR.Zenrenor.Weigh.Ui
                     _products = new ObservableCollection<Product>(response_products.data);
                     foreach (var product in _products)
                     {
-                        if (!dictionaryProduct.ContainsKey(product.vCode))
+                        var text = product.vCode + " - " + product.vProductName;
+                        if (!dictionaryProduct.ContainsKey(text))
                         {
-                            var text = product.vCode + " - " + product.vProductName;
                             cbxCode.Items.Add(text);
                             // The map is keyed by the same display text added to cbxCode, so the
                             // selected item text can be used directly to look up the product id.
@@ -340,7 +340,7 @@ namespace TR.Zenrenor.Weigh.Ui
             }
         }
 
-        public async void ClearInfoProduct()
+        public async Task ClearInfoProduct()
         {
             try
             {
@@ -524,7 +524,7 @@ namespace TR.Zenrenor.Weigh.Ui
                         main.showMessage(Common.Language.getInfo("message_not_save"));
                     }
 
-                    ClearInfoProduct();
+                    await ClearInfoProduct();
                     cbxCode.SelectedItem = str_cbxCode;
                     cbxCode.Focus();
                 }
@@ -625,10 +625,15 @@ namespace TR.Zenrenor.Weigh.Ui
             {
                 return;
             }
-            // Keeps countSamples in step with whatever is typed in the box.
-            if (!int.TryParse(iSamples.Text, out countSamples))
+            // Keeps countSamples in step with whatever is typed in the box; an empty box or 0 puts
+            // the last count back, so the sample never divides by zero.
+            if (!int.TryParse(iSamples.Text, out int typedSamples) || typedSamples < 1)
             {
                 iSamples.Text = countSamples.ToString();
+            }
+            else
+            {
+                countSamples = typedSamples;
             }
         }
 

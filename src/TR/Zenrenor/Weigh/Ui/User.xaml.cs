@@ -33,6 +33,7 @@ namespace TR.Zenrenor.Weigh.Ui
             vPasswordConfirmed.Password = string.Empty;
             user_profile_operation.IsChecked = false;
             user_profile_storer.IsChecked = false;
+            this.idUserProfile = 0;
             validatePassword(vPassword.Password);
 
             IsEnable(true);
@@ -43,26 +44,33 @@ namespace TR.Zenrenor.Weigh.Ui
             vPassword.Password = string.Empty;
             vPasswordConfirmed.Password = string.Empty;
 
-            var userDetail = JsonConvert.DeserializeObject<ResponseDataGeneric<Models.User>>(await UserRepository.userDetail(idUser));
-            if (userDetail?.code == Common.Common.CODE_SUCCESS)
+            try
             {
-                vName.Text = userDetail?.data.vName;
-                vEmail.Text = userDetail?.data.vEmail;
-                vPassword.Password = userDetail?.data.vPassword;
-                vPasswordConfirmed.Password = userDetail?.data.vPassword;
-
-                int idProfile = userDetail?.data.idUserProfile != null ? int.Parse(userDetail.data.idUserProfile) : 0;
-                switch (idProfile)
+                var userDetail = JsonConvert.DeserializeObject<ResponseDataGeneric<Models.User>>(await UserRepository.userDetail(idUser));
+                if (userDetail?.code == Common.Common.CODE_SUCCESS)
                 {
-                    case 2:
-                        user_profile_operation.IsChecked = true;
-                        break;
-                    case 3:
-                        user_profile_storer.IsChecked = true;
-                        break;
-                    default:
-                        break;
+                    vName.Text = userDetail?.data.vName;
+                    vEmail.Text = userDetail?.data.vEmail;
+                    vPassword.Password = userDetail?.data.vPassword;
+                    vPasswordConfirmed.Password = userDetail?.data.vPassword;
+
+                    int idProfile = userDetail?.data.idUserProfile != null ? int.Parse(userDetail.data.idUserProfile) : 0;
+                    switch (idProfile)
+                    {
+                        case 2:
+                            user_profile_operation.IsChecked = true;
+                            break;
+                        case 3:
+                            user_profile_storer.IsChecked = true;
+                            break;
+                        default:
+                            break;
+                    }
                 }
+            }
+            catch (Exception ex)
+            {
+                ((MainWindow?)Window.GetWindow(this))?.showMessage(Common.Language.getInfo("message_error_load_information"));
             }
             IsEnable(false);
         }

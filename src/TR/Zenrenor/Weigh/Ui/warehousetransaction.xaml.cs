@@ -57,7 +57,7 @@ namespace TR.Zenrenor.Weigh.Ui
 
         private void btnAdd_Click(object sender, RoutedEventArgs e)
         {
-            if (this.IdProduct.Text != null)
+            if (this.IdProduct.Text != "")
             {
                 int idProduct = int.Parse(this.IdProduct.Text);
                 if (idProduct > 0)
