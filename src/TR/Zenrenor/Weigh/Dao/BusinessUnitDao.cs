@@ -78,9 +78,9 @@ namespace TR.Zenrenor.Weigh.Dao
             {
                 RestClient service = new RestClient(Common.Common.getUrlService(Common.Common.API_GET_BUSINESS_UNITS));
                 RestRequest request = new RestRequest();
-                // A failed request throws here or leaves the content unset; a thrown exception is
-                // turned into the connection error JSON.
-                json = service.Execute(request).Content!;
+                // A failed request throws here or leaves the content unset; either is turned into
+                // the connection error JSON.
+                json = service.Execute(request).Content ?? Common.Common.requestErrorConnection();
             }
             catch (WebException)
             {

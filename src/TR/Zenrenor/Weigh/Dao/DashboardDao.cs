@@ -91,7 +91,7 @@ namespace TR.Zenrenor.Weigh.Dao
             {
                 RestClient service = new RestClient(Common.Common.getUrlService(Common.Common.API_GET_DASHBOARDS_PRODUCTS));
                 RestRequest request = new RestRequest();
-                json = service.Execute(request).Content!;
+                json = service.Execute(request).Content ?? Common.Common.requestErrorConnection();
             }
             catch (WebException)
             {
@@ -114,7 +114,7 @@ namespace TR.Zenrenor.Weigh.Dao
             {
                 RestClient service = new RestClient(Common.Common.getUrlService(Common.Common.API_GET_DASHBOARDS_TOTALS));
                 RestRequest request = new RestRequest();
-                json = service.Execute(request).Content!;
+                json = service.Execute(request).Content ?? Common.Common.requestErrorConnection();
             }
             catch (WebException)
             {

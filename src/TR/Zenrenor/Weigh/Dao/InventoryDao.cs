@@ -194,7 +194,7 @@ namespace TR.Zenrenor.Weigh.Dao
             try
             {
                 var response = new RestClient(Common.Common.getUrlService(Common.Common.API_GET_INVENTORIES)).Execute(new RestRequest());
-                return response.Content;
+                return response.Content ?? Common.Common.requestErrorConnection();
             }
             catch (System.Net.WebException u)
             {
@@ -215,7 +215,7 @@ namespace TR.Zenrenor.Weigh.Dao
                 var response = new RestClient(Common.Common.getUrlService(Common.Common.API_GET_INVENTORIES) + "/" + id + "/warehouses").Execute(new RestRequest());
                 // An HTTP error status does not throw here, so the body (possibly empty) is passed
                 // through as is.
-                return response.Content;
+                return response.Content ?? Common.Common.requestErrorConnection();
             }
             catch (Exception e)
             {

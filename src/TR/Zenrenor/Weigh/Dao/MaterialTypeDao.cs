@@ -189,8 +189,8 @@ namespace TR.Zenrenor.Weigh.Dao
         /// <summary>
         /// Fetches material types from the remote service and returns the raw response body
         /// unchanged. RestSharp's Execute records failures on the response rather than throwing, so
-        /// on an error Content may be null or may be an error body instead of the connection-error
-        /// JSON.
+        /// on an error Content may be an error body; a failure that leaves it null gives the
+        /// connection-error JSON.
         /// </summary>
         public static async Task<string> materialTypes()
         {
@@ -202,7 +202,7 @@ namespace TR.Zenrenor.Weigh.Dao
                 var request = new RestRequest();
                 var response = Client.Execute(request);
 
-                return response.Content;
+                return response.Content ?? Common.Common.requestErrorConnection();
 
             }
             catch (WebException)

@@ -30,7 +30,7 @@ namespace TR.Zenrenor.Weigh.Dao
                 var parameter = "?iu=" + iu;
                 // RestSharp's Execute hands back Content even for a non-success status, so the
                 // caller may receive a server error body here.
-                var res = new RestClient(Common.Common.getUrlService(Common.Common.API_GET_AUDITORIES + parameter)).Execute(new RestRequest()).Content;
+                var res = new RestClient(Common.Common.getUrlService(Common.Common.API_GET_AUDITORIES + parameter)).Execute(new RestRequest()).Content ?? Common.Common.requestErrorConnection();
                 return res;
             }
             catch (WebException ex)
@@ -53,7 +53,7 @@ namespace TR.Zenrenor.Weigh.Dao
                 // Both values are joined into the query unescaped. This is only sound while both
                 // are numeric.
                 var parameter = "?iu=" + iu + "&iai=" + iai;
-                var res = new RestClient(Common.Common.getUrlService(Common.Common.API_GET_AUDITORIES_ITEMS + parameter)).Execute(new RestRequest()).Content;
+                var res = new RestClient(Common.Common.getUrlService(Common.Common.API_GET_AUDITORIES_ITEMS + parameter)).Execute(new RestRequest()).Content ?? Common.Common.requestErrorConnection();
                 return res;
             }
             catch (WebException ex)
@@ -234,7 +234,7 @@ namespace TR.Zenrenor.Weigh.Dao
                 // The query is built from the two fixed values above, not from the session or the
                 // selected audit.
                 var parameter = "?iu=" + iu + "&iai=" + iai;
-                var res = new RestClient(Common.Common.getUrlService(Common.Common.API_GET_AUDITORIES_EXPORT_FILE + parameter)).Execute(new RestRequest()).Content;
+                var res = new RestClient(Common.Common.getUrlService(Common.Common.API_GET_AUDITORIES_EXPORT_FILE + parameter)).Execute(new RestRequest()).Content ?? Common.Common.requestErrorConnection();
                 return res;
             }
             catch (WebException ex)

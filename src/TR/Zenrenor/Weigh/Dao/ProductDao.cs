@@ -426,7 +426,7 @@ namespace TR.Zenrenor.Weigh.Dao
             {
                 var client = new RestClient(Common.Common.getUrlService(Common.Common.API_GET_PRODUCTS) + "?inventoryId=" + InventoryId + "&warehouseId=" + WarehouseId);
                 var request = new RestRequest();
-                var response = client.Execute(request).Content;
+                var response = client.Execute(request).Content ?? Common.Common.requestErrorConnection();
                 return response;
             }
             catch (WebException we)
@@ -501,7 +501,7 @@ namespace TR.Zenrenor.Weigh.Dao
             {
                 var client = new RestClient(Common.Common.getUrlService(Common.Common.API_GET_PRODUCTS) + "/" + id.ToString());
                 var request = new RestRequest();
-                var response = client.Execute(request).Content;
+                var response = client.Execute(request).Content ?? Common.Common.requestErrorConnection();
                 return response;
             }
             catch (WebException we)
@@ -608,7 +608,7 @@ namespace TR.Zenrenor.Weigh.Dao
                 {
                     var client = new RestClient(Common.Common.getUrlService(Common.Common.API_GET_TRANSACTIONS_FOLIOS) + "/" + id.ToString());
                     var request = new RestRequest();
-                    var response = client.Execute(request).Content;
+                    var response = client.Execute(request).Content ?? Common.Common.requestErrorConnection();
                     return response;
                 }
                 catch (WebException we)
@@ -718,7 +718,7 @@ namespace TR.Zenrenor.Weigh.Dao
             {
                 var client = new RestClient(Common.Common.getUrlService(Common.Common.API_GET_PRODUCTS_EXPORT_FILE) + InventoryId.ToString());
                 var request = new RestRequest();
-                var response = client.Execute(request).Content;
+                var response = client.Execute(request).Content ?? Common.Common.requestErrorConnection();
                 return response;
             }
             catch (WebException we)

@@ -71,7 +71,7 @@ namespace TR.Zenrenor.Weigh.Dao
             {
                 RestClient service = new RestClient(Common.Common.getUrlService(Common.Common.API_GET_PRODUCTS_TYPES));
                 RestRequest request = new RestRequest();
-                json = service.Execute(request).Content!;
+                json = service.Execute(request).Content ?? Common.Common.requestErrorConnection();
             }
             catch (WebException)
             {

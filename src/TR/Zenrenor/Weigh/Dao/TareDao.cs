@@ -192,7 +192,8 @@ namespace TR.Zenrenor.Weigh.Dao
 
         /// <summary>
         /// Returns the raw response body from the remote tares endpoint. A failed HTTP status still
-        /// returns its body here, and a failure that leaves Content null returns null.
+        /// returns its body here, and a failure that leaves Content null returns the connection-error
+        /// JSON.
         /// </summary>
         public static async Task<string> tares()
         {
@@ -200,7 +201,7 @@ namespace TR.Zenrenor.Weigh.Dao
             {
                 var client = new RestClient(Common.Common.getUrlService(Common.Common.API_GET_TARES));
                 var request = new RestRequest();
-                var response = client.Execute(request).Content;
+                var response = client.Execute(request).Content ?? Common.Common.requestErrorConnection();
                 return response;
             }
             catch (WebException we)
@@ -222,7 +223,7 @@ namespace TR.Zenrenor.Weigh.Dao
             {
                 var client = new RestClient(Common.Common.getUrlService(Common.Common.API_GET_TARES) + "/" + id.ToString());
                 var request = new RestRequest();
-                var response = client.Execute(request).Content;
+                var response = client.Execute(request).Content ?? Common.Common.requestErrorConnection();
                 return response;
             }
             catch (WebException we)

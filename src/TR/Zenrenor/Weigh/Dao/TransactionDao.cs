@@ -211,7 +211,7 @@ namespace TR.Zenrenor.Weigh.Dao
                 var request = new RestRequest();
                 var response = client.Execute(request);
 
-                return response.Content;
+                return response.Content ?? Common.Common.requestErrorConnection();
             }
             catch (WebException ex)
             {
@@ -235,7 +235,7 @@ namespace TR.Zenrenor.Weigh.Dao
                 var request = new RestRequest();
                 var response = client.Execute(request);
 
-                return response.Content;
+                return response.Content ?? Common.Common.requestErrorConnection();
             }
             catch (WebException ex)
             {
@@ -642,7 +642,7 @@ namespace TR.Zenrenor.Weigh.Dao
                 var request = new RestRequest();
                 var response = client.Execute(request);
 
-                return response.Content;
+                return response.Content ?? Common.Common.requestErrorConnection();
             }
             catch (WebException ex)
             {
@@ -664,7 +664,7 @@ namespace TR.Zenrenor.Weigh.Dao
                 var request = new RestRequest();
                 var response = client.Execute(request);
 
-                return response.Content;
+                return response.Content ?? Common.Common.requestErrorConnection();
             }
             catch (WebException ex)
             {

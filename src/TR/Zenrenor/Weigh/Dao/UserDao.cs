@@ -477,7 +477,7 @@ namespace TR.Zenrenor.Weigh.Dao
                 var cliente = new RestClient(Common.Common.getUrlService(Common.Common.API_GET_USERS_GROUPS) + "/" + id.ToString() + "/groups");
                 var request = new RestRequest();
                 var response = cliente.Execute(request);
-                return response.Content;
+                return response.Content ?? Common.Common.requestErrorConnection();
             }
             catch (WebException ex)
             {

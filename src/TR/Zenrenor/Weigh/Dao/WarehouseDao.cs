@@ -265,7 +265,7 @@ namespace TR.Zenrenor.Weigh.Dao
 
                 // The raw response body is passed through unchanged, including any server error
                 // body.
-                return response.Content;
+                return response.Content ?? Common.Common.requestErrorConnection();
             }
             catch (WebException ex)
             {

@@ -309,7 +309,8 @@ namespace TR.Zenrenor.Weigh.Ui
             {
                 MainWindow parent = (MainWindow)Window.GetWindow(this);
                 allProducts = GetProducts();
-                _products = new ObservableCollection<ProductList>((await this.allProducts).ToList<ProductList>());
+                // .Result blocks the UI thread until the product list has loaded.
+                _products = new ObservableCollection<ProductList>(this.allProducts.Result.ToList<ProductList>());
                 if (cbxTare.Items.Count > 0)
                 {
                     if (iQuantityAvailable.Text != "" && iQuantityOnHand.Text != "" && cbxTare.Items.Count > 0)

@@ -62,6 +62,7 @@ namespace TR.Zenrenor.Weigh.Viewmodels
             }
             catch
             {
+                showMessage(Common.Language.getInfo("message_server_error_connection"));
             }
         }
 
@@ -300,24 +301,30 @@ namespace TR.Zenrenor.Weigh.Viewmodels
                 isMaster = true
             };
 
-            Response response = JsonConvert.DeserializeObject<Response>(await UserRepository.save(user));
-            if (response?.code == Common.Common.CODE_SUCCESS)
+            try
             {
-                showFormLogin();
-                showMessage(Common.Language.getInfo("user_created_successfully"));
+                Response response = JsonConvert.DeserializeObject<Response>(await UserRepository.save(user));
+                if (response?.code == Common.Common.CODE_SUCCESS)
+                {
+                    showFormLogin();
+                    showMessage(Common.Language.getInfo("user_created_successfully"));
 
+                }
+                else if (response?.code == Common.Common.CODE_USER_MASTER_EXIST)
+                {
+                    showMessage(string.Format(Common.Language.getInfo("message_user_master_exist"), "\n"));
+                }
+                else
+                {
+
+                    showMessage(Common.Language.getInfo("message_not_save"));
+
+                }
             }
-            else if (response?.code == Common.Common.CODE_USER_MASTER_EXIST)
+            catch (Exception ex)
             {
-                showMessage(string.Format(Common.Language.getInfo("message_user_master_exist"), "\n"));
+                showMessage(Common.Language.getInfo("message_server_error_connection"));
             }
-            else
-            {
-
-                showMessage(Common.Language.getInfo("message_not_save"));
-
-            }
-
         }
 
         private async void btnSendPassword_Click(object sender, RoutedEventArgs e)

@@ -140,17 +140,16 @@ namespace TR.Zenrenor.Weigh.Viewmodels
                 }
                 else
                 {
-                    // The first Where keeps a record when either vName or dtStart is set, so the
-                    // other field may still be null in the second Where; any such exception lands
-                    // in the catch and leaves the previous list on screen.
+                    // The first Where keeps a record when either vName or dtStart is set; a field
+                    // that is still null in the second Where simply does not match.
                     var filteredItems = _physicalInventories
                     .Where(i => i.vName != null || i.dtStart != null) // Filtrar nulos
                     .ToList()
                     .Where(i => 
-                    i.vName.Contains(_filterText, StringComparison.OrdinalIgnoreCase)
-                    || i.dtStart.Contains(_filterText, StringComparison.OrdinalIgnoreCase)    
-                    || i.idInventoryAuditory.Contains(_filterText, StringComparison.OrdinalIgnoreCase)
-                    || i.dtEnd.Contains(_filterText, StringComparison.OrdinalIgnoreCase))
+                    i.vName?.Contains(_filterText, StringComparison.OrdinalIgnoreCase) == true
+                    || i.dtStart?.Contains(_filterText, StringComparison.OrdinalIgnoreCase) == true
+                    || i.idInventoryAuditory?.Contains(_filterText, StringComparison.OrdinalIgnoreCase) == true
+                    || i.dtEnd?.Contains(_filterText, StringComparison.OrdinalIgnoreCase) == true)
                     .ToList(); // Aplicar filtro
 
                     PhysicalInventories = new ObservableCollection<PhysicalInventoryAuditory>(filteredItems);

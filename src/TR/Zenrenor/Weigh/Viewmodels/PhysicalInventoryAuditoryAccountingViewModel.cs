@@ -344,15 +344,22 @@ namespace TR.Zenrenor.Weigh.Viewmodels
             itemUpdate.iStatus = Common.Common.STATUS_PENDING.ToString();
 
 
-            string response = await PhysicalInventoryRepository.updateItem(itemUpdate);
-
-            var data = JsonConvert.DeserializeObject<ResponseDataGeneric<List<PhysicalInventoryAuditoryAccounting>>>(response);
-
-            if (data?.code == Common.Common.CODE_SUCCESS)
+            try
             {
-                ShowAlert(Language.getInfo("message_information_sent"));
+                string response = await PhysicalInventoryRepository.updateItem(itemUpdate);
+
+                var data = JsonConvert.DeserializeObject<ResponseDataGeneric<List<PhysicalInventoryAuditoryAccounting>>>(response);
+
+                if (data?.code == Common.Common.CODE_SUCCESS)
+                {
+                    ShowAlert(Language.getInfo("message_information_sent"));
+                }
+                else
+                {
+                    ShowAlert(Language.getInfo("message_error_send_information"));
+                }
             }
-            else
+            catch (Exception ex)
             {
                 ShowAlert(Language.getInfo("message_error_send_information"));
             }

@@ -268,7 +268,7 @@ namespace TR.Zenrenor.Weigh.Viewmodels
                 {
                     // Contains here is ordinal and case-sensitive. Rows with a null code or
                     // product name never match any search text.
-                    List<PhysicalInventoryAuditoryAccounting> filterProducts = _physicalInventoriesAuditoriesAccounting.ToList().Where(i => i.vCode != null && i.vProductName != null).ToList().Where(i => i.vCode.Contains(_filterText) || i.vProductName.Contains(_filterText) || i.iStatus.Contains(_filterText)).ToList();
+                    List<PhysicalInventoryAuditoryAccounting> filterProducts = _physicalInventoriesAuditoriesAccounting.ToList().Where(i => i.vCode != null && i.vProductName != null).ToList().Where(i => i.vCode.Contains(_filterText) || i.vProductName.Contains(_filterText) || i.iStatus?.Contains(_filterText) == true).ToList();
                     PhysicalInventoriesAuditoriesAccounting = new ObservableCollection<PhysicalInventoryAuditoryAccounting>(filterProducts);
                 }
 
@@ -294,22 +294,29 @@ namespace TR.Zenrenor.Weigh.Viewmodels
         private async void AllValidated()
         {
             System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
-            // Iterates over a snapshot because refresh replaces the collection. Updates are
-            // awaited one at a time, in display order.
-            foreach (PhysicalInventoryAuditoryAccounting physicalInventoryAuditoryAccounting in PhysicalInventoriesAuditoriesAccounting.ToList())
+            try
             {
-                await PhysicalInventoryRepository.updateItem(new PhysicalInventoryAuditoryAccounting()
+                // Iterates over a snapshot because refresh replaces the collection. Updates are
+                // awaited one at a time, in display order.
+                foreach (PhysicalInventoryAuditoryAccounting physicalInventoryAuditoryAccounting in PhysicalInventoriesAuditoriesAccounting.ToList())
                 {
-                    idInventoryAuditory = physicalInventoryAuditoryAccounting.idInventoryAuditory,
-                    idInventoryAuditoryItem = physicalInventoryAuditoryAccounting.idInventoryAuditoryItem,
-                    idInventoryItem = physicalInventoryAuditoryAccounting.idInventoryItem,
-                    iPieces = physicalInventoryAuditoryAccounting.iPieces,
-                    vComment = physicalInventoryAuditoryAccounting.vComment,
-                    iStatus = Common.Common.STATUS_VALIDATED.ToString()
-                });
+                    await PhysicalInventoryRepository.updateItem(new PhysicalInventoryAuditoryAccounting()
+                    {
+                        idInventoryAuditory = physicalInventoryAuditoryAccounting.idInventoryAuditory,
+                        idInventoryAuditoryItem = physicalInventoryAuditoryAccounting.idInventoryAuditoryItem,
+                        idInventoryItem = physicalInventoryAuditoryAccounting.idInventoryItem,
+                        iPieces = physicalInventoryAuditoryAccounting.iPieces,
+                        vComment = physicalInventoryAuditoryAccounting.vComment,
+                        iStatus = Common.Common.STATUS_VALIDATED.ToString()
+                    });
+                }
+                // Reloads once after all updates, so the totals reflect the server state.
+                refresh();
             }
-            // Reloads once after all updates, so the totals reflect the server state.
-            refresh();
+            catch (Exception ex)
+            {
+                ShowAlert(Language.getInfo("message_error_send_information"));
+            }
             System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Hand;
         }
 
@@ -428,11 +435,10 @@ namespace TR.Zenrenor.Weigh.Viewmodels
                 iStatus = Common.Common.STATUS_ACTIVE.ToString()
             });
 
-            // The parsed reply is not checked. The confirmation below shows whatever code came
-            // back.
+            // The confirmation below shows whether the reply's code is a success.
             var data = JsonConvert.DeserializeObject<ResponseDataGeneric<List<PhysicalInventoryAuditoryAccounting>>>(response);
 
-            ShowAlert(Language.getInfo("message_information_sent"));
+            ShowAlert(Language.getInfo(data?.code == Common.Common.CODE_SUCCESS ? "message_information_sent" : "message_error_send_information"));
             // Reloads the whole list so the totals and the row's status update. This also clears
             // the search text.
             refresh();
@@ -460,10 +466,10 @@ namespace TR.Zenrenor.Weigh.Viewmodels
                 iStatus = Common.Common.STATUS_VALIDATED.ToString()
             });
 
-            // As in Declined, the confirmation does not depend on the reply code.
+            // As in Declined, the confirmation depends on the reply code.
             var data = JsonConvert.DeserializeObject<ResponseDataGeneric<List<PhysicalInventoryAuditoryAccounting>>>(response);
 
-            ShowAlert(Language.getInfo("message_information_sent"));
+            ShowAlert(Language.getInfo(data?.code == Common.Common.CODE_SUCCESS ? "message_information_sent" : "message_error_send_information"));
             refresh();
         }
 

@@ -553,12 +553,11 @@ namespace TR.Zenrenor.Weigh.Viewmodels
             }
             else
             {
-                // File.Create's handle stays open while WriteAllText opens the same path, so this
-                // branch can fail with a sharing error; nothing here catches that.
+                // File.Create's handle is closed before WriteAllText opens the same path.
                 using (System.IO.File.Create(filePath))
                 {
-                    System.IO.File.WriteAllText(filePath, JsonConvert.SerializeObject(dataCommunication));
                 }
+                System.IO.File.WriteAllText(filePath, JsonConvert.SerializeObject(dataCommunication));
             }
         }
 

@@ -653,9 +653,9 @@ public class WarehouseTransactionViewModel : BaseViewModel
     /// </summary>
     public int GetPieces()
     {
-        // A missing weight per piece counts as zero, and a zero divisor yields zero pieces instead
-        // of a division by zero.
-        float fTheoreticalWeight = TheoreticalWeight == null ? 0:float.Parse(TheoreticalWeight);
+        // A missing or empty weight per piece counts as zero, and a zero divisor yields zero pieces
+        // instead of a division by zero.
+        float fTheoreticalWeight = string.IsNullOrEmpty(TheoreticalWeight) ? 0:float.Parse(TheoreticalWeight);
         float fGrossWeight = fTheoreticalWeight == 0 ? 0 : (float.Parse(NetWeight) / fTheoreticalWeight);
         // Math.Round on a double uses banker's rounding by default, so 2.5 rounds to 2 and 3.5
         // rounds to 4.
@@ -835,12 +835,13 @@ public class WarehouseTransactionViewModel : BaseViewModel
     /// </summary>
     private void GetTheoreticalWeight()
     {
-        // An empty sample count counts as zero. Zero or a negative count shows an alert and does
-        // not divide.
-        int samplesCount = Samples == "" ? 0 : int.Parse(Samples);
+        // An empty or non-numeric sample count counts as zero. Zero or a negative count shows an
+        // alert and does not divide.
+        int samplesCount = int.TryParse(Samples, out int typedSamples) ? typedSamples : 0;
         if (samplesCount > 0)
         {
-            var kg = NetWeight == "" ? 0 : float.Parse(NetWeight);
+            // No scale reading yet (null) or an empty one counts as zero.
+            var kg = string.IsNullOrEmpty(NetWeight) ? 0 : float.Parse(NetWeight);
             var kgMedium = kg / samplesCount;
             TheoreticalWeight = kgMedium.ToString();
             // Pieces is recomputed right away so the count reflects the new weight per piece
