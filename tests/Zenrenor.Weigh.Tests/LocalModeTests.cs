@@ -68,6 +68,33 @@ namespace Zenrenor.Weigh.Tests
         }
 
         [Fact]
+        public async Task WeighingIsSavedUnderADecimalCommaCulture()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            var comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            System.Globalization.CultureInfo.CurrentCulture = comma;
+            try
+            {
+                var saved = Reply(await TR.Zenrenor.Weigh.Dao.TransactionDao.createTransaction(new Transaction { UserId = 2, ProductId = 1, TransactionType = "1", Weight = 3.75f, Tare = 0.5f, NetWeight = 3.25f, TotalPieces = 13, Comment = "", Folio = "1", Step = Common.FIRST_STEP, Status = 1, Creation = "2026-12-01 10:00:00", LastUpdate = "2026-12-01 10:00:00" }));
+                Assert.Equal(Common.CODE_SUCCESS, (int)saved["code"]);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+            Assert.Equal("3.25", Assert.Single(JsonConvert.DeserializeObject<ProductActiveFolioResponse>(await ProductRepository.activeFolios(1)).data).fNetWeight);
+        }
+
+        [Fact]
+        public async Task InventoryIsRenamedByItsIdAlone()
+        {
+            database.Execute("INSERT INTO TdInventories (InventoryId, UserId, InventoryName, Status, Creation, LastUpdate) VALUES (10, 2, 'Main', 1, '', ''), (11, 3, 'Main', 1, '', '');");
+            Assert.Equal(Common.CODE_SUCCESS, (int)Reply(await InventoryRepository.save(new Inventory(10, 2, "North", 1, "", "2026-12-01 10:00:00")))["code"]);
+            Assert.Equal(10, await InventoryRepository.getId(new Inventory { UserId = 2, InventoryName = "North" }));
+        }
+
+        [Fact]
         public async Task DashboardCountsProductsTransactionsAndFolios()
         {
             database.Execute("INSERT INTO tcProduct (idProduct, vCode, vName) VALUES (1, 'A1', 'Plate'), (2, 'B2', 'Screw');");

@@ -66,10 +66,11 @@ namespace Zenrenor.Weigh.Tests
             System.IO.File.WriteAllText(csv, "Name,Code,Description,TheoreticalWeight,QuantityAvailable\n" +
                                    "Plate,A1,steel,0.25,12\n" +
                                    "Screw,B2,zinc,0.01,300\n" +
-                                   "Nameless,,none,1,1\n");
+                                   "Nameless,,none,1,1\n" +
+                                   "Bolt,C3,iron,,\n");
 
-            Assert.Equal(2, await ProductRepository.import(csv, "products.csv"));
-            Assert.Equal(new[] { "A1", "B2" }, (await Products()).Select(p => p.vCode));
+            Assert.Equal(3, await ProductRepository.import(csv, "products.csv"));
+            Assert.Equal(new[] { "A1", "B2", "C3" }, (await Products()).Select(p => p.vCode));
 
             var exported = Path.Combine(database.Folder, "export.csv");
             Assert.Equal(Common.CODE_SUCCESS, JsonConvert.DeserializeObject<Response>(await ProductRepository.export(1, exported)).code);
@@ -77,7 +78,8 @@ namespace Zenrenor.Weigh.Tests
             {
                 "Name,Code,Description,TheoreticalWeight,QuantityAvailable",
                 "Plate,A1,steel,0.25,12",
-                "Screw,B2,zinc,0.01,300"
+                "Screw,B2,zinc,0.01,300",
+                "Bolt,C3,iron,0,0"
             }, System.IO.File.ReadAllLines(exported));
         }
 

@@ -19,7 +19,7 @@ namespace TR.Zenrenor.Weigh.Dao
             var businessUnits = new List<BusinessUnit>();
             // The connection is opened before the try, so an open failure propagates instead of
             // producing the error JSON.
-            SqliteConnection cnn = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
+            using SqliteConnection cnn = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
             cnn.Open();
             try
             {
@@ -46,7 +46,7 @@ namespace TR.Zenrenor.Weigh.Dao
         public static int getIdBusinessUnit(string vBusinessUnit)
         {
             int idBusinessUnit = 0;
-            SqliteConnection cnn = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
+            using SqliteConnection cnn = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
             cnn.Open();
             try
             {

@@ -15,7 +15,7 @@ namespace TR.Zenrenor.Weigh.Dao
         public static List<CodeStep> getCodeStep()
         {
             var codeSteps = new List<CodeStep>();
-            SqliteConnection cnn = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
+            using SqliteConnection cnn = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
             cnn.Open();
             try
             {

@@ -107,7 +107,7 @@ namespace TR.Zenrenor.Weigh.Dao
         public static int getIdFile(Models.File file)
         {
             int idFile = 0;
-            SqliteConnection cn = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
+            using SqliteConnection cn = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
             cn.Open();
             try
             {
@@ -135,7 +135,7 @@ namespace TR.Zenrenor.Weigh.Dao
         public static string getImage(int idFile)
         {
             string image = "";
-            SqliteConnection cn = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
+            using SqliteConnection cn = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
             cn.Open();
             try
             {

@@ -104,10 +104,11 @@ namespace TR.Zenrenor.Weigh.Dao
                 SqliteConnection cn = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
                 cn.Open();
                 SqliteCommand cmd = cn.CreateCommand();
-                // Rows are matched by InventoryName, not InventoryId, so every row with this name
-                // gets the new Status and LastUpdate. Setting the name to itself changes nothing,
-                // and UserId and Creation are never touched.
-                cmd.CommandText = @"UPDATE TdInventories SET InventoryName = @InventoryName,Status = @Status,LastUpdate = @LastUpdate WHERE InventoryName = @InventoryName;";
+                // The row is matched by InventoryId, as existInventory found it, so a rename is
+                // kept and other rows with the same name are untouched. UserId and Creation are
+                // never touched.
+                cmd.CommandText = @"UPDATE TdInventories SET InventoryName = @InventoryName,Status = @Status,LastUpdate = @LastUpdate WHERE InventoryId = @InventoryId;";
+                cmd.Parameters.AddWithValue("@InventoryId", inventory.InventoryId);
                 cmd.Parameters.AddWithValue("@InventoryName", inventory.InventoryName ?? "");
                 cmd.Parameters.AddWithValue("@Status", inventory.Status);
                 cmd.Parameters.AddWithValue("@LastUpdate", inventory.LastUpdate ?? "");
@@ -128,7 +129,7 @@ namespace TR.Zenrenor.Weigh.Dao
         public static async Task<string> getAllInventories()
         {
             List<Models.Inventory> list = new List<Models.Inventory>();
-            SqliteConnection cn = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
+            using SqliteConnection cn = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
             cn.Open();
             try
             {

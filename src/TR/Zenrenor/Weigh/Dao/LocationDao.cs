@@ -39,7 +39,7 @@ namespace TR.Zenrenor.Weigh.Dao
 
             try
             {
-                SqliteConnection conn = new SqliteConnection($"Data Source={Common.Common.DATABASE_PATH};");
+                using SqliteConnection conn = new SqliteConnection($"Data Source={Common.Common.DATABASE_PATH};");
                 conn.Open();
 
                 SqliteCommand query = new SqliteCommand("SELECT * FROM TdLocations WHERE LocationId = @LocationId;", conn);

@@ -43,7 +43,7 @@ namespace TR.Zenrenor.Weigh.Dao
 
             List<MaterialType> materialTypes = new List<MaterialType>();
 
-            SqliteConnection conn = new SqliteConnection($"Data Source={Common.Common.DATABASE_PATH};");
+            using SqliteConnection conn = new SqliteConnection($"Data Source={Common.Common.DATABASE_PATH};");
             conn.Open();
             try
             {
@@ -126,7 +126,7 @@ namespace TR.Zenrenor.Weigh.Dao
             try
             {
 
-                SqliteConnection conn = new SqliteConnection($"Data Source={Common.Common.DATABASE_PATH};");
+                using SqliteConnection conn = new SqliteConnection($"Data Source={Common.Common.DATABASE_PATH};");
                 conn.Open();
                 SqliteCommand query = conn.CreateCommand();
 
@@ -162,7 +162,7 @@ namespace TR.Zenrenor.Weigh.Dao
             try
             {
 
-                SqliteConnection conn = new SqliteConnection($"Data Source={Common.Common.DATABASE_PATH};");
+                using SqliteConnection conn = new SqliteConnection($"Data Source={Common.Common.DATABASE_PATH};");
                 conn.Open();
                 SqliteCommand query = conn.CreateCommand();
 

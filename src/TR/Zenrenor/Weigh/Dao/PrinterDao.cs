@@ -89,8 +89,8 @@ public class PrinterDao
     public static bool getPrinterById(int idTransaction)
     {
         var res = false;
-        // This connection is opened here and never closed in this method.
-        var connection = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
+        // This connection is closed when the method returns, on every path.
+        using var connection = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
         connection.Open();
         try
         {
@@ -193,7 +193,7 @@ public class PrinterDao
 
     /// <summary>
     /// Sends the text followed by a fixed two-byte command. Exceptions are logged to the console
-    /// and not rethrown, so callers cannot tell that a write failed.
+    /// and rethrown, so callers report a failed write.
     /// </summary>
     public static void PrintTicket(string weightResult)
     {
@@ -210,6 +210,7 @@ public class PrinterDao
         catch (Exception e)
         {
             Console.WriteLine(e.Message);
+            throw;
         }
     }
 
@@ -329,8 +330,8 @@ public class PrinterDao
             }
 
 
-            // Success is reported whenever the port opened without throwing. Write errors are
-            // swallowed inside PrintTicket, so they still produce "Folio printed".
+            // Success is reported whenever the port opened and the write did not throw; a failed
+            // write in PrintTicket lands in the catch below.
             returnMessage =
                 JsonConvert.SerializeObject(new
                     { code = Common.Common.CODE_SUCCESS, message = "Folio printed" });

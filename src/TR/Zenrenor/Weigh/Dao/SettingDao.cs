@@ -39,7 +39,7 @@ namespace TR.Zenrenor.Weigh.Dao
             bool status = false;
             try
             {
-                SqliteConnection database = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
+                using SqliteConnection database = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
                 database.Open();
                 SqliteCommand command = new SqliteCommand("SELECT * FROM tcDeviceConfiguration WHERE idDeviceConfiguration = $idDeviceConfiguration;", database);
                 command.Parameters.AddWithValue("$idDeviceConfiguration", parameterValue(deviceConfiguration.idDeviceConfiguration));

@@ -126,7 +126,7 @@ namespace TR.Zenrenor.Weigh.Dao
         {
             var tares = new List<Tare>();
 
-            var connection = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
+            using var connection = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
             connection.Open();
             try
             {
@@ -136,7 +136,7 @@ namespace TR.Zenrenor.Weigh.Dao
                     tares.Add(new Tare(materialTypes["idTare"].ToString(), materialTypes["idMaterialType"].ToString(), materialTypes["fTare"].ToString(), materialTypes["vSize"].ToString(), materialTypes["vDescription"].ToString(), materialTypes["dtCreation"].ToString()));
                 }
 
-                // Close is only reached on success. On an exception the connection stays open.
+                // On an exception the using declaration still closes the connection.
                 connection.Close();
                 string jsonResult = JsonConvert.SerializeObject(new { code = Common.Common.CODE_SUCCESS, message = "Tares were retrieved", data = tares });
                 return jsonResult;
@@ -158,7 +158,7 @@ namespace TR.Zenrenor.Weigh.Dao
             var materialTypes = new List<Tare>();
             bool exist = false;
             string idTare = "", idMaterialType = "", fTare = "", vSize = "", vDescription = "", dtCreation = "";
-            var connection = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
+            using var connection = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
             connection.Open();
             try
             {

@@ -40,7 +40,7 @@ namespace TR.Zenrenor.Weigh.Dao
         {
             bool transExit = false;
             string myConnection = "Data Source=" + Common.Common.DATABASE_PATH + ";";
-            var conn = new SqliteConnection(myConnection);
+            using var conn = new SqliteConnection(myConnection);
             conn.Open();
             try
             {
@@ -87,9 +87,9 @@ namespace TR.Zenrenor.Weigh.Dao
                 transaction.UserId.ToString() + "," +
                 transaction.ProductId.ToString() + "," +
                 "$transactionType," +
-                transaction.Weight.ToString() + "," +
-                transaction.Tare.ToString() + "," +
-                transaction.NetWeight.ToString() + "," +
+                "$weight," +
+                "$tare," +
+                "$netWeight," +
                 transaction.TotalPieces.ToString() + "," +
                 "$comment," +
                 "$folio," +
@@ -98,9 +98,13 @@ namespace TR.Zenrenor.Weigh.Dao
                 "$creation," +
                 "$lastUpdate" +
                 ");";
-                // Only the text columns are bound as parameters. A null string is stored as an
-                // empty string rather than NULL, so later reads see "" for these fields.
+                // The text columns and the weights are bound as parameters, so a decimal comma in
+                // the culture cannot break the SQL. A null string is stored as an empty string
+                // rather than NULL, so later reads see "" for these fields.
                 cmd.Parameters.AddWithValue("$transactionType", transaction.TransactionType ?? "");
+                cmd.Parameters.AddWithValue("$weight", transaction.Weight.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                cmd.Parameters.AddWithValue("$tare", transaction.Tare.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                cmd.Parameters.AddWithValue("$netWeight", transaction.NetWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 cmd.Parameters.AddWithValue("$comment", transaction.Comment ?? "");
                 cmd.Parameters.AddWithValue("$folio", transaction.Folio ?? "");
                 // Creation is stored as given. The export queries filter with SQLite date(), which
@@ -144,9 +148,9 @@ namespace TR.Zenrenor.Weigh.Dao
                 "UserId = " + transaction.UserId.ToString() + "," +
                 "ProductId = " + transaction.ProductId.ToString() + "," +
                 "TransactionType = $transactionType," +
-                "Weight = " + transaction.Weight.ToString() + "," +
-                "Tare = " + transaction.Tare.ToString() + "," +
-                "NetWeight = " + transaction.NetWeight.ToString() + "," +
+                "Weight = $weight," +
+                "Tare = $tare," +
+                "NetWeight = $netWeight," +
                 "TotalPieces = " + transaction.TotalPieces.ToString() + "," +
                 "Comment = $comment," +
                 "Folio = $folio," +
@@ -156,6 +160,9 @@ namespace TR.Zenrenor.Weigh.Dao
                 " WHERE " +
                 "TransactionId = " + transaction.TransactionId.ToString() + ";";
                 cmd.Parameters.AddWithValue("$transactionType", transaction.TransactionType ?? "");
+                cmd.Parameters.AddWithValue("$weight", transaction.Weight.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                cmd.Parameters.AddWithValue("$tare", transaction.Tare.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                cmd.Parameters.AddWithValue("$netWeight", transaction.NetWeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 cmd.Parameters.AddWithValue("$comment", transaction.Comment ?? "");
                 cmd.Parameters.AddWithValue("$folio", transaction.Folio ?? "");
                 // No $creation parameter is bound, because the SET list never mentions Creation.
@@ -801,19 +808,23 @@ namespace TR.Zenrenor.Weigh.Dao
                 "(SELECT IFNULL(sum(TdTransactions.TotalPieces), 0) " +
                 " FROM TdTransactions " +
                 " WHERE TdTransactions.TransactionType == 1 " +
-                "AND TdTransactions.ProductId == tcProduct.idProduct) AS 'SuTotalPieces', " +
+                "AND TdTransactions.ProductId == tcProduct.idProduct" +
+                " AND date(TdTransactions.Creation) >= date($date1) AND date(TdTransactions.Creation) <= date($date2)) AS 'SuTotalPieces', " +
                 "(SELECT IFNULL(sum(TdTransactions.TotalPieces), 0) " +
                 " FROM TdTransactions " +
                 " WHERE TdTransactions.TransactionType == 2 " +
-                "AND TdTransactions.ProductId == tcProduct.idProduct) AS 'MinTotalPieces',"+
+                "AND TdTransactions.ProductId == tcProduct.idProduct" +
+                " AND date(TdTransactions.Creation) >= date($date1) AND date(TdTransactions.Creation) <= date($date2)) AS 'MinTotalPieces',"+
                 "(SELECT IFNULL(sum(TdTransactions.NetWeight), 0) " +
                 " FROM TdTransactions " +
                 " WHERE TdTransactions.TransactionType == 1 " +
-                "AND TdTransactions.ProductId == tcProduct.idProduct) AS 'SumNetWeight', " +
+                "AND TdTransactions.ProductId == tcProduct.idProduct" +
+                " AND date(TdTransactions.Creation) >= date($date1) AND date(TdTransactions.Creation) <= date($date2)) AS 'SumNetWeight', " +
                 "(SELECT IFNULL(sum(TdTransactions.NetWeight), 0) " +
                 " FROM TdTransactions " +
                 " WHERE TdTransactions.TransactionType == 2 " +
-                "AND TdTransactions.ProductId == tcProduct.idProduct) AS 'MinNetWeight'" +
+                "AND TdTransactions.ProductId == tcProduct.idProduct" +
+                " AND date(TdTransactions.Creation) >= date($date1) AND date(TdTransactions.Creation) <= date($date2)) AS 'MinNetWeight'" +
                 " FROM TdTransactions " +
                 "  LEFT JOIN tcProduct ON tcProduct.idProduct = TdTransactions.ProductId "+
                 " LEFT JOIN TdInventories ON TdInventories.UserId = TdTransactions.UserId" +

@@ -17,7 +17,7 @@ namespace TR.Zenrenor.Weigh.Dao
         public static List<Unit> getAllUnit()
         {
             List<Unit> units = new List<Unit>();
-            SqliteConnection conn = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
+            using SqliteConnection conn = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
             // Opening happens outside the try, so a failure to open propagates to the caller
             // instead of showing a message box.
             conn.Open();
@@ -54,7 +54,7 @@ namespace TR.Zenrenor.Weigh.Dao
         public static int getIdUnit(string vUnit)
         {
             int units = 0;
-            SqliteConnection conn = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
+            using SqliteConnection conn = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
             conn.Open();
 
             try

@@ -329,7 +329,7 @@ namespace TR.Zenrenor.Weigh.Dao
             string name = "";
             string email = "";
             
-            var connectdb = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
+            using var connectdb = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
             connectdb.Open();
 
             try
@@ -416,7 +416,7 @@ namespace TR.Zenrenor.Weigh.Dao
             string creation = "";
             string last_update = "";
             
-            var connectdb = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
+            using var connectdb = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
             connectdb.Open();
             
             try

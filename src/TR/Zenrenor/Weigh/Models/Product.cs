@@ -81,8 +81,8 @@ namespace TR.Zenrenor.Weigh.Models
         public string? Name { get; set; }        
         public string? Code { get; set; }
         public string? Description { get; set; }        
-        public float TheoreticalWeight { get; set; }        
-        public int QuantityAvailable { get; set; }
+        public float? TheoreticalWeight { get; set; }        
+        public int? QuantityAvailable { get; set; }
     }
 
     /// <summary>

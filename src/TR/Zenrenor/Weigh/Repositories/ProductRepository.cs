@@ -14,9 +14,9 @@ namespace TR.Zenrenor.Weigh.Repositories
     {
         public ProductDao ProductDao = new ProductDao();
 
-        public void saveProduct(Product product)
+        public async Task<string> saveProduct(Product product)
         {
-            ProductDao.saveProduct(product);
+            return await ProductDao.saveProduct(product);
         }
 
         public static async Task<int> getId(Product product)
@@ -107,15 +107,16 @@ namespace TR.Zenrenor.Weigh.Repositories
 
                 foreach (ProductInfo product in products)
                 {
-                    // Null text fields become empty strings. Quantity on hand starts at 0, every
+                    // Null text fields become empty strings, and an empty weight or quantity cell
+                    // becomes 0. Quantity on hand starts at 0, every
                     // row goes to inventory 1, and item id 0 marks the row as not yet linked.
                     productsSave.Add(new Product
                     {
                         vCode = product.Code == null ? "" : product.Code,
                         vDescription = product.Description == null ? "" : product.Description,
                         vName = product.Name == null ? "" : product.Name,
-                        fTheoreticalWeight = product.TheoreticalWeight.ToString() == null ? 0.ToString() : (product.TheoreticalWeight).ToString(),
-                        QuantityAvailable = product.QuantityAvailable.ToString() == null ? 0.ToString() : (product.QuantityAvailable).ToString(),
+                        fTheoreticalWeight = product.TheoreticalWeight == null ? 0.ToString() : (product.TheoreticalWeight).ToString(),
+                        QuantityAvailable = product.QuantityAvailable == null ? 0.ToString() : (product.QuantityAvailable).ToString(),
                         QuantityOnHand = 0.ToString(),
                         InventoryId = 1.ToString(),
                         InventoryItemId = 0.ToString(),
