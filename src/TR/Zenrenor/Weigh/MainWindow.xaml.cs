@@ -717,22 +717,31 @@ namespace TR.Zenrenor.Weigh
 
         private async void btnCreatePhysicalInventory_Click(object sender, RoutedEventArgs e)
         {
-            var responseJson = await PhysicalInventoryRepository.create(vNameCreatePhysicalInventory.Text);
-            ResponseDataGeneric<List<Models.PhysicalInventoryAuditory>> response = JsonConvert.DeserializeObject<ResponseDataGeneric<List<Models.PhysicalInventoryAuditory>>>(responseJson);
-
-            if (response?.code == Common.Common.CODE_SUCCESS)
+            try
             {
-                // The new audit's id is not taken from the create response. It is looked up again
-                // from the list of active audits and stored globally before the audit view opens.
-                Common.Common.ID_PHYSICAL_INVENTORY = await GetInventoryAuditory();
-                PhysicalInventoryAuditory();
-                // Shown after the audit view opens, because opening a view hides the message.
-                showMessage(Common.Language.getInfo("message_inventory_was_created_successfully"));
+                var responseJson = await PhysicalInventoryRepository.create(vNameCreatePhysicalInventory.Text);
+                ResponseDataGeneric<List<Models.PhysicalInventoryAuditory>> response = JsonConvert.DeserializeObject<ResponseDataGeneric<List<Models.PhysicalInventoryAuditory>>>(responseJson);
+
+                if (response?.code == Common.Common.CODE_SUCCESS)
+                {
+                    // The new audit's id is not taken from the create response. It is looked up again
+                    // from the list of active audits and stored globally before the audit view opens.
+                    Common.Common.ID_PHYSICAL_INVENTORY = await GetInventoryAuditory();
+                    PhysicalInventoryAuditory();
+                    // Shown after the audit view opens, because opening a view hides the message.
+                    showMessage(Common.Language.getInfo("message_inventory_was_created_successfully"));
+                }
+                else if (response?.code == Common.Common.CODE_AUDITORY_IN_PROGRESS)
+                    showMessage(string.Format(Common.Language.getInfo("message_inventory_can_not_be_created_inventory_in_proccess"), "\n"));
+                else if (response?.code == Common.Common.CODE_AUDITORY_PENDING_CODES)
+                    showMessage(string.Format(Common.Language.getInfo("message_inventory_can_not_be_created_inventory_in_proccess"), "\n"));
+                else
+                    showMessage(Common.Language.getInfo("message_not_save"));
             }
-            else if (response?.code == Common.Common.CODE_AUDITORY_IN_PROGRESS)
-                showMessage(string.Format(Common.Language.getInfo("message_inventory_can_not_be_created_inventory_in_proccess"), "\n"));
-            else if (response?.code == Common.Common.CODE_AUDITORY_PENDING_CODES)
-                showMessage(string.Format(Common.Language.getInfo("message_inventory_can_not_be_created_inventory_in_proccess"), "\n"));
+            catch (Exception ex)
+            {
+                showMessage(ex.Message);
+            }
         }
 
         /// <summary>

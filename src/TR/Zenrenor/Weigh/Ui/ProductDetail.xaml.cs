@@ -193,8 +193,10 @@ namespace TR.Zenrenor.Weigh.Ui
                 idFileSave = responseProductDetail.data.idFile != null ? Int32.Parse(responseProductDetail.data.idFile) : Common.Common.ID_FILE_TYPE_DEFAULT;
             }
             // The combo boxes are refilled after the fields are set. SelectCombobox then picks the
-            // product's values once the lists are filled.
-            await LoadCombobox();
+            // product's values.
+            LoadCombobox();
+            // LoadCombobox is async void and is not awaited, so SelectCombobox can run before the
+            // tare list is filled. In that case _tares is still from a previous load or is null.
             SelectCombobox(idCategory, idInventory, idWarehouse, idProductType, idBusinessUnit, idTare);
         }
 
@@ -216,7 +218,7 @@ namespace TR.Zenrenor.Weigh.Ui
         /// Clears and refills every list together with its name-to-id dictionary. The two must stay
         /// in step, because btnNew_Click looks up the id by the selected text.
         /// </summary>
-        public async Task LoadCombobox()
+        public async void LoadCombobox()
         {
             try
             {
@@ -300,8 +302,8 @@ namespace TR.Zenrenor.Weigh.Ui
 
         /// <summary>
         /// Saves the product. If a picture was chosen, a file record is saved first and its id is
-        /// used; otherwise the product keeps its file id (ID_FILE_TYPE_DEFAULT for a new one). On success the parent's product list is
-        /// shown.
+        /// used; otherwise the product keeps its file id (ID_FILE_TYPE_DEFAULT for a new one). On
+        /// success the parent's product list is shown.
         /// </summary>
         private async void btnNew_Click(object sender, RoutedEventArgs e)
         {

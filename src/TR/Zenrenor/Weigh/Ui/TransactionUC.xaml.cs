@@ -54,7 +54,7 @@ namespace TR.Zenrenor.Weigh.Ui
             {
                 // Lists and the product map are cleared before refilling, so reloading does not
                 // duplicate entries.
-                await ClearInfoProduct();
+                ClearInfoProduct();
                 cbxCode.Items.Clear();
                 cbxTare.Items.Clear();
                 dictionaryProduct.Clear();
@@ -340,7 +340,7 @@ namespace TR.Zenrenor.Weigh.Ui
             }
         }
 
-        public async Task ClearInfoProduct()
+        public async void ClearInfoProduct()
         {
             try
             {
@@ -524,7 +524,7 @@ namespace TR.Zenrenor.Weigh.Ui
                         main.showMessage(Common.Language.getInfo("message_not_save"));
                     }
 
-                    await ClearInfoProduct();
+                    ClearInfoProduct();
                     cbxCode.SelectedItem = str_cbxCode;
                     cbxCode.Focus();
                 }
