@@ -190,7 +190,7 @@ namespace TR.Zenrenor.Weigh.Ui
                 iQuantityAvailable.Text = responseProductDetail.data.iQuantityAvailable != null ? responseProductDetail.data.iQuantityAvailable : Common.Common.ID_ZERO.ToString();
                 iQuantityOnHand.Text = responseProductDetail.data.iQuantityOnHand != null ? responseProductDetail.data.iQuantityOnHand : Common.Common.ID_ZERO.ToString();
                 idInventoryItem = responseProductDetail.data.idInventoryItem != null ? Int32.Parse(responseProductDetail.data.idInventoryItem) : Common.Common.ID_ZERO;
-                idFileSave = responseProductDetail.data.idFile != null ? Int32.Parse(responseProductDetail.data.idFile) : Common.Common.ID_FILE_TYPE_DEFAULT;
+                idFileSave = !string.IsNullOrEmpty(responseProductDetail.data.idFile) ? Int32.Parse(responseProductDetail.data.idFile) : Common.Common.ID_FILE_TYPE_DEFAULT;
             }
             // The combo boxes are refilled after the fields are set. SelectCombobox then picks the
             // product's values.
