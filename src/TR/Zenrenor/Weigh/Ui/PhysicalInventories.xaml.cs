@@ -33,7 +33,7 @@ namespace TR.Zenrenor.Weigh.Ui
             {
                 // A fresh view model is built on every load, so returning to this screen refetches
                 // the list; a failure leaves the grid without a data context.
-                this.DataContext = (new Viewmodels.PhysicalInventoriesViewModel());
+                this.DataContext = new Viewmodels.PhysicalInventoriesViewModel();
             }
             catch (Exception ex)
             {

@@ -42,7 +42,7 @@ namespace TR.Zenrenor.Weigh.Ui
             {
                 // The view model is created on load, not in the constructor, so each time the
                 // control is shown it gets one built from the current shared inventory id.
-                this.DataContext = (new Viewmodels.PhysicalInventoryAuditoryViewModel(_dialogAlert));
+                this.DataContext = new Viewmodels.PhysicalInventoryAuditoryViewModel(_dialogAlert);
             }
             catch (Exception ex)
             {

@@ -42,7 +42,7 @@ namespace TR.Zenrenor.Weigh.Ui
             {
                 // The injected weighing result is used as the data context, so Send below only
                 // runs when that object is a PhysicalInventoryAuditoryAccountingViewModel.
-                this.DataContext = (_weighingResult);
+                this.DataContext = _weighingResult;
             }
             catch (Exception ex)
             {

@@ -590,12 +590,12 @@ namespace TR.Zenrenor.Weigh.Ui
             int numberSample = iSamples.Text == "" ? 0 : int.Parse(iSamples.Text);
             if (numberSample > 0)
             {
-                string netWeiht = GetNetWeiht();
+                string netWeight = GetNetWeight();
 
-                // GetNetWeiht always returns formatted text, so the empty-string branch never
+                // GetNetWeight always returns formatted text, so the empty-string branch never
                 // applies.
-                float weihtPerSample = (netWeiht == "" ? 0 : float.Parse(netWeiht)) / numberSample;
-                this.vWeigh.Text = weihtPerSample.ToString();
+                float weightPerSample = (netWeight == "" ? 0 : float.Parse(netWeight)) / numberSample;
+                this.vWeigh.Text = weightPerSample.ToString();
                 // This overwrites the weight field. From here on it holds the per-piece weight
                 // rather than the gross reading, and a second click would subtract the tare again.
                 this.resetSample();
@@ -611,7 +611,7 @@ namespace TR.Zenrenor.Weigh.Ui
         /// "fTare-vDescription", so only the part before the first "-" counts. For example, a
         /// weight of 12.5 with tare item "0.75-Caja" gives "11.75".
         /// </summary>
-        public string GetNetWeiht()
+        public string GetNetWeight()
         {
             float grossWeightAux = vWeigh.Text != "" ? float.Parse(vWeigh.Text) : 0;
             float tareAux = 0;
@@ -622,8 +622,8 @@ namespace TR.Zenrenor.Weigh.Ui
                 // a negative number) leaves an empty first piece. That piece is treated as "0"
                 // below.
                 string[] tareInfo = tareCompleteName.Split("-");
-                string tarStringWeiht = tareInfo[0];
-                tareAux = Single.Parse(tarStringWeiht == "" ? "0" : tarStringWeiht);
+                string tareStringWeight = tareInfo[0];
+                tareAux = Single.Parse(tareStringWeight == "" ? "0" : tareStringWeight);
             }
             // There is no lower bound, so a tare heavier than the weight field gives a negative
             // net weight.

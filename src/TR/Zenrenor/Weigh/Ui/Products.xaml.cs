@@ -13,19 +13,19 @@ namespace TR.Zenrenor.Weigh.Ui
         /// The catalog manager is kept as given and becomes the DataContext on load, so the grid
         /// binds straight to it.
         /// </summary>
-        private IManagerFileCatalogs _IManagerFileCatalogs { get; set; }
+        private IManagerFileCatalogs _managerFileCatalogs { get; set; }
 
-        public Products(IManagerFileCatalogs IManagerFileCatalogs)
+        public Products(IManagerFileCatalogs managerFileCatalogs)
         {
             InitializeComponent();
             Loaded += UC_Loaded;
             Unloaded += UC_Unloaded;
-            _IManagerFileCatalogs = IManagerFileCatalogs;
+            _managerFileCatalogs = managerFileCatalogs;
             // Column headers are set once here from Language, so a language change after
             // construction does not relabel them.
             HeaderName.Header = Common.Language.getInfo("general_name");
             HeaderCode.Header = Common.Language.getInfo("general_codes");
-            HeaderTheoricalWeight.Header = Common.Language.getInfo("general_theoretical_weight");
+            HeaderTheoreticalWeight.Header = Common.Language.getInfo("general_theoretical_weight");
             HeaderQuantityAvailable.Header = Common.Language.getInfo("general_quantity_available");
             HeaderQuantityOnHand.Header = Common.Language.getInfo("general_quantity_on_hand");
             HeaderDate.Header = Common.Language.getInfo("general_date");
@@ -40,7 +40,7 @@ namespace TR.Zenrenor.Weigh.Ui
             {
                 // The DataContext is assigned on every Loaded, so reattaching the control rebinds
                 // to the same manager instance.
-                this.DataContext = this._IManagerFileCatalogs;
+                this.DataContext = this._managerFileCatalogs;
             }
             catch (Exception ex)
             {

@@ -70,11 +70,10 @@ namespace TR.Zenrenor.Weigh.Ui
                 serialController = (APSerialPortController)APCommunicationFactory.GetCommunication(CommunicationType.COM, FirmwareVersion.R9_20);
                 serialController.NewSerialPortDataRecieved += SerialPortController_NewSerialPortDataRecieved;
                 // The status, network, permission and socket-closed handlers only write to Trace.
-                APSerialPortController _socket = serialController;
-                _socket.OnScaleStatus += new APCommunicationSignal.ScaleStatus(ScaleStatus);
-                _socket.OnCheckNetwork += new APCommunicationSignal.CheckNetwork(CheckNetwork);
-                _socket.OnSecurityPermission += new APCommunicationSignal.SecurityPermission(SecurityPermission);
-                _socket.OnSocketClosed += new APCommunicationSignal.SocketClosed(SocketClose);
+                serialController.OnScaleStatus += new APCommunicationSignal.ScaleStatus(ScaleStatus);
+                serialController.OnCheckNetwork += new APCommunicationSignal.CheckNetwork(CheckNetwork);
+                serialController.OnSecurityPermission += new APCommunicationSignal.SecurityPermission(SecurityPermission);
+                serialController.OnSocketClosed += new APCommunicationSignal.SocketClosed(SocketClose);
             }
             catch (Exception ex)
             {
@@ -115,10 +114,10 @@ namespace TR.Zenrenor.Weigh.Ui
                 cbxMaterialType.Items.Clear();
                 dictionaryMaterialType.Clear();
                 var material = await MaterialTypeRepository.materialTypes();
-                TR.Zenrenor.Weigh.Models.ResponseDataGeneric<List<TR.Zenrenor.Weigh.Models.MaterialType>> matrialTypes = JsonConvert.DeserializeObject<TR.Zenrenor.Weigh.Models.ResponseDataGeneric<List<TR.Zenrenor.Weigh.Models.MaterialType>>>(material);
-                if (matrialTypes?.code == Common.Common.CODE_SUCCESS)
+                TR.Zenrenor.Weigh.Models.ResponseDataGeneric<List<TR.Zenrenor.Weigh.Models.MaterialType>> materialTypes = JsonConvert.DeserializeObject<TR.Zenrenor.Weigh.Models.ResponseDataGeneric<List<TR.Zenrenor.Weigh.Models.MaterialType>>>(material);
+                if (materialTypes?.code == Common.Common.CODE_SUCCESS)
                 {
-                    _materialTypes = new ObservableCollection<TR.Zenrenor.Weigh.Models.MaterialType>(matrialTypes.data);
+                    _materialTypes = new ObservableCollection<TR.Zenrenor.Weigh.Models.MaterialType>(materialTypes.data);
                     foreach (TR.Zenrenor.Weigh.Models.MaterialType materialType in _materialTypes)
                     {
                         // When two material types share a name, only the first is kept; a second
@@ -172,10 +171,10 @@ namespace TR.Zenrenor.Weigh.Ui
                 }
 
                 var material = await MaterialTypeRepository.materialTypes();
-                TR.Zenrenor.Weigh.Models.ResponseDataGeneric<List<TR.Zenrenor.Weigh.Models.MaterialType>> matrialTypes = JsonConvert.DeserializeObject<TR.Zenrenor.Weigh.Models.ResponseDataGeneric<List<TR.Zenrenor.Weigh.Models.MaterialType>>>(material);
-                if (matrialTypes?.code == Common.Common.CODE_SUCCESS)
+                TR.Zenrenor.Weigh.Models.ResponseDataGeneric<List<TR.Zenrenor.Weigh.Models.MaterialType>> materialTypes = JsonConvert.DeserializeObject<TR.Zenrenor.Weigh.Models.ResponseDataGeneric<List<TR.Zenrenor.Weigh.Models.MaterialType>>>(material);
+                if (materialTypes?.code == Common.Common.CODE_SUCCESS)
                 {
-                    _materialTypes = new ObservableCollection<TR.Zenrenor.Weigh.Models.MaterialType>(matrialTypes.data);
+                    _materialTypes = new ObservableCollection<TR.Zenrenor.Weigh.Models.MaterialType>(materialTypes.data);
                     foreach (TR.Zenrenor.Weigh.Models.MaterialType materialType in _materialTypes)
                     {
                         if (!dictionaryMaterialType.ContainsKey(materialType.vMaterialType))

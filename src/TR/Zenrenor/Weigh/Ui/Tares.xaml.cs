@@ -55,7 +55,7 @@ namespace TR.Zenrenor.Weigh.Ui
         {
             // Assumes the control is hosted inside MainWindow; in any other window the cast throws
             // before the try block.
-            MainWindow mtw = (MainWindow)Window.GetWindow(this);
+            MainWindow mainWindow = (MainWindow)Window.GetWindow(this);
             try
             {
 
@@ -68,13 +68,13 @@ namespace TR.Zenrenor.Weigh.Ui
                     int idTare = currentInfo.idTare != null ? int.Parse(currentInfo.idTare.ToString()) : 0;
                     if (idTare > 0)
                     {
-                        mtw.TareDetail(idTare);
+                        mainWindow.TareDetail(idTare);
                     }
                 }
             }
             catch (Exception ex)
             {
-                mtw.showMessage(Common.Language.getInfo("message_error_send_information"));
+                mainWindow.showMessage(Common.Language.getInfo("message_error_send_information"));
             }
         }
 

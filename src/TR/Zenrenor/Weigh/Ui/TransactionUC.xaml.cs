@@ -44,8 +44,8 @@ namespace TR.Zenrenor.Weigh.Ui
         public TransactionUC()
         {
             InitializeComponent();
-            this.Loaded += Settings_Loaded;
-            this.Unloaded += Settings_Unloaded;
+            this.Loaded += UC_Loaded;
+            this.Unloaded += UC_Unloaded;
         }
 
         public async void LoadProducts()
@@ -97,7 +97,7 @@ namespace TR.Zenrenor.Weigh.Ui
         }
 
         #region Init
-        private void Settings_Unloaded(object sender, RoutedEventArgs e)
+        private void UC_Unloaded(object sender, RoutedEventArgs e)
         {
             // Both controllers are disconnected and cleared when the control leaves the tree, so a
             // reload builds fresh ones.
@@ -106,7 +106,7 @@ namespace TR.Zenrenor.Weigh.Ui
             socketController?.Disconnect();
             socketController = null;
         }
-        private async void Settings_Loaded(object sender, RoutedEventArgs e)
+        private async void UC_Loaded(object sender, RoutedEventArgs e)
         {
             LoadCommunication();
         }
@@ -297,10 +297,10 @@ namespace TR.Zenrenor.Weigh.Ui
             // unchanged.
             if (_unit == Common.Common.UNIT_LB)
             {
-                _weightKG = _weight * float.Parse(Common.Common.WEIGHT_LB_TO_KG.ToString());
+                _weightKG = _weight * (float)Common.Common.WEIGHT_LB_TO_KG;
             } else if (_unit == Common.Common.UNIT_OZ)
             {
-                _weightKG = _weight * float.Parse(Common.Common.WEIGHT_OZ_TO_KG.ToString());
+                _weightKG = _weight * (float)Common.Common.WEIGHT_OZ_TO_KG;
             }
             float _weightNet = _weightKG - _tare;
             // Rounds to the nearest whole piece with .NET's default banker's rounding, so an exact
@@ -320,7 +320,6 @@ namespace TR.Zenrenor.Weigh.Ui
             var selectedItem = (sender as ComboBox).SelectedItem as string;
             if(selectedItem != null)
             {
-                var itemValue = dictionaryProduct[selectedItem];
                 GetInfoProduct(dictionaryProduct[selectedItem]);
             }
         }
@@ -513,7 +512,6 @@ namespace TR.Zenrenor.Weigh.Ui
                     transaction.Status = Common.Common.STATUS_SUCCESS;
                     transaction.Creation = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                     transaction.LastUpdate = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                    transaction.Comment = vComment.Text;
 
                     Response response = JsonConvert.DeserializeObject<Response>(await TransactionRepository.save(transaction));
                     if(response?.code == Common.Common.CODE_SUCCESS)
@@ -555,9 +553,9 @@ namespace TR.Zenrenor.Weigh.Ui
             // The unit weight is the current net weight divided by the number of pieces on the
             // scale. For example, a net of 3.00 with 4 samples gives 0.75. The sample count must
             // be read before resetSample sets it back to 1.
-            float fTheorical = float.Parse(fNetWeight.Text == "" ? "0.0" : fNetWeight.Text) / int.Parse(iSamples.Text);
+            float fTheoretical = float.Parse(fNetWeight.Text == "" ? "0.0" : fNetWeight.Text) / int.Parse(iSamples.Text);
             resetSample();
-            fTheoreticalWeight.Text = fTheorical.ToString();
+            fTheoreticalWeight.Text = fTheoretical.ToString();
         }
 
         private void fTheoreticalWeight_PreviewTextInput(object sender, TextCompositionEventArgs e)

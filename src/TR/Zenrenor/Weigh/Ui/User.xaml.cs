@@ -146,9 +146,9 @@ namespace TR.Zenrenor.Weigh.Ui
             objUser.isMaster = false;
 
             string json = await UserRepository.saveToGroup(objUser);
-            var result1 = JsonConvert.DeserializeObject<Response>(json);
+            var saveResponse = JsonConvert.DeserializeObject<Response>(json);
 
-            if (result1?.code == Common.Common.CODE_SUCCESS)
+            if (saveResponse?.code == Common.Common.CODE_SUCCESS)
             {
                 mainWindow?.Users();
                 mainWindow?.showMessage(Common.Language.getInfo("user_created_successfully"));
@@ -184,8 +184,7 @@ namespace TR.Zenrenor.Weigh.Ui
             var radio = (RadioButton)sender;
             if (radio.IsChecked == true)
             {
-                var valor = radio.DataContext;
-                this.idUserProfile = int.Parse((string)valor);
+                this.idUserProfile = int.Parse((string)radio.DataContext);
             }
         }
 
@@ -203,7 +202,7 @@ namespace TR.Zenrenor.Weigh.Ui
             txtBtnSave.Text = Common.Language.getInfo("general_save");
         }
 
-        private void valudateFormatOfPassword(object sender, TextCompositionEventArgs e)
+        private void validateFormatOfPassword(object sender, TextCompositionEventArgs e)
         {
             validatePassword(vPassword.Password);
         }
@@ -220,7 +219,7 @@ namespace TR.Zenrenor.Weigh.Ui
             password_confirmPassword.Foreground = (valid_number && valid_upperChar && valid_minimumChars && (password == vPasswordConfirmed.Password)) ? Brushes.DarkGreen : Brushes.DarkRed;
         }
 
-        private void valudateFormatOfPassword(object sender, RoutedEventArgs e)
+        private void validateFormatOfPassword(object sender, RoutedEventArgs e)
         {
             validatePassword(vPassword.Password);
         }

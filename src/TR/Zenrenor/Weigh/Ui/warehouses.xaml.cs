@@ -82,24 +82,23 @@ namespace TR.Zenrenor.Weigh.Ui
 
         private void dgWarehouses_SelectedCellsChanged(object sender, System.Windows.Controls.SelectedCellsChangedEventArgs e)
         {
-            MainWindow? mainWin1 = (MainWindow?)Window.GetWindow(this);
+            MainWindow? mainWindow = (MainWindow?)Window.GetWindow(this);
             try
             {
-                var _oneWarehouse = (Warehouse)dgWarehouses.SelectedItem;
+                var warehouse = (Warehouse)dgWarehouses.SelectedItem;
 
-                if (_oneWarehouse != null && _oneWarehouse.WarehouseId <= 0)
+                if (warehouse != null && warehouse.WarehouseId <= 0)
                     dgWarehouses.SelectedItems.Clear();
             }
             catch (Exception)
             {
-                mainWin1?.showMessage(Common.Language.getInfo("message_error_send_information"));
+                mainWindow?.showMessage(Common.Language.getInfo("message_error_send_information"));
             }
         }
 
 
         private void btnAdd_Click(object sender, RoutedEventArgs e)
         {
-            MainWindow? mainWin = (MainWindow?)Window.GetWindow(this);
         }
 
         public void loadLanguage()

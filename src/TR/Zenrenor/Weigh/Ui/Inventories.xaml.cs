@@ -97,7 +97,6 @@ namespace TR.Zenrenor.Weigh.Ui
 
         private void btnAdd_Click(object sender, RoutedEventArgs e)
         {
-            MainWindow mainWindow = (MainWindow)Window.GetWindow(this);
         }
 
 
