@@ -83,7 +83,7 @@ public class HistoryTransactionViewModel : BaseViewModel
         _filteredTransactions = new ObservableCollection<Transaction>(pItems.Take(200));
         // The total always comes from the full server list, not the filtered one. For example, it
         // shows "showing 200 of 1500".
-        TransactionsFound = MessagetransactionsFound(_filteredTransactions.Count, allTransactions.Result.Count);
+        TransactionsFound = MessageTransactionsFound(_filteredTransactions.Count, allTransactions.Result.Count);
     }
     
     #region methods
@@ -133,7 +133,7 @@ public class HistoryTransactionViewModel : BaseViewModel
             }
             // The count is refreshed after every filter change. Total is the whole list, shown is
             // the current result.
-            TransactionsFound = MessagetransactionsFound(Transactions.Count, allTransactions.Result.Count);
+            TransactionsFound = MessageTransactionsFound(Transactions.Count, allTransactions.Result.Count);
         }
         catch (Exception ex)
         {
@@ -144,7 +144,7 @@ public class HistoryTransactionViewModel : BaseViewModel
     /// <summary>
     /// Builds the translated "showing X of Y" text with single spaces between the parts.
     /// </summary>
-    private string MessagetransactionsFound(int transactionsFound, int transactions){
+    private string MessageTransactionsFound(int transactionsFound, int transactions){
         return Language.getInfo("message_showing") + " " + transactionsFound.ToString() + " " + Language.getInfo("message_of") +" "+ transactions.ToString();
     }
 

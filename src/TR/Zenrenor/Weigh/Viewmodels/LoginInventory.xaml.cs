@@ -100,8 +100,7 @@ namespace TR.Zenrenor.Weigh.Viewmodels
             else
             {
                 serverConfiguration.Visibility = Visibility.Visible;
-                var ip = Common.Common.GetIPv4Address();
-                vIP.Text = ip;
+                vIP.Text = Common.Common.GetIPv4Address();
                 vPort.Text = "8888";
                 Common.Common.MODE_LOCAL = true;
                 vPort.IsEnabled = false;
@@ -114,8 +113,7 @@ namespace TR.Zenrenor.Weigh.Viewmodels
             var radioButton = (RadioButton)sender;
             if (radioButton.IsChecked == true)
             {
-                var dataContext = radioButton.DataContext;
-                idUserProfile = Int32.Parse(dataContext.ToString());
+                idUserProfile = Int32.Parse(radioButton.DataContext.ToString());
             }
         }
 
@@ -454,7 +452,7 @@ namespace TR.Zenrenor.Weigh.Viewmodels
             DialogHostEx.ShowDialog(dgContent, dgContent.DialogContent);
         }
 
-        private void valudateFormatOfPassword(object sender, TextCompositionEventArgs e)
+        private void validateFormatOfPassword(object sender, TextCompositionEventArgs e)
         {
             validatePassword(vPasswordCreateAccount.Password);
         }
@@ -471,7 +469,7 @@ namespace TR.Zenrenor.Weigh.Viewmodels
             password_confirmPassword.Foreground = hasNumber && hasUpperChar && hasMinimum8Chars && password == vPasswordCreateAccountConfirmed.Password ? Brushes.DarkGreen : Brushes.DarkRed;
         }
 
-        private void valudateFormatOfPassword(object sender, RoutedEventArgs e)
+        private void validateFormatOfPassword(object sender, RoutedEventArgs e)
         {
             validatePassword(vPasswordCreateAccount.Password);
         }

@@ -178,7 +178,7 @@ namespace TR.Zenrenor.Weigh.Viewmodels
         {
             refresh();
             RefreshDataCommand = new RelayCommand(RefreshData);
-            SendCommand = new RelayCommandB<PhysicalInventoryAuditoryAccounting>(Send, item => item != null);
+            SendCommand = new RelayCommand<PhysicalInventoryAuditoryAccounting>(Send, item => item != null);
             _dialogAlert = dialogAlert;
         }
         private void RefreshData()
@@ -381,7 +381,7 @@ namespace TR.Zenrenor.Weigh.Viewmodels
         /// Copies the weighed piece total into a new object for the selected row and swaps it into
         /// the same position, so the collection tells the grid that row changed.
         /// </summary>
-        public void OnWeighingResult(Weighing Weighing) 
+        public void OnWeighingResult(Weighing weighing) 
         {
          
             if (SelectedItem == null)
@@ -398,7 +398,7 @@ namespace TR.Zenrenor.Weigh.Viewmodels
             }
             PhysicalInventoryAuditoryAccounting item = new PhysicalInventoryAuditoryAccounting
             {
-                iPieces = Weighing.pieces,
+                iPieces = weighing.pieces,
                 idInventoryAuditoryItem = SelectedItem.idInventoryAuditoryItem,
                 idInventoryAuditory = SelectedItem.idInventoryAuditory,
                 idInventoryItem = SelectedItem.idInventoryItem,

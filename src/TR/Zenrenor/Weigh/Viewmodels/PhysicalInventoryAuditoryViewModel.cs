@@ -364,12 +364,12 @@ namespace TR.Zenrenor.Weigh.Viewmodels
         {
             try
             {
-                SaveFileDialog saveFileDialog1 = new SaveFileDialog();
-                saveFileDialog1.InitialDirectory = "C:\\";
-                saveFileDialog1.Title = Language.getInfo("message_select_folder_download");
-                saveFileDialog1.Filter = "CSV files (*.csv)|*.csv|Excel Files|*.xls;*.xlsx";
+                SaveFileDialog saveFileDialog = new SaveFileDialog();
+                saveFileDialog.InitialDirectory = "C:\\";
+                saveFileDialog.Title = Language.getInfo("message_select_folder_download");
+                saveFileDialog.Filter = "CSV files (*.csv)|*.csv|Excel Files|*.xls;*.xlsx";
                 // Cancelling the dialog skips the server call entirely.
-                if (saveFileDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
                     string response = await PhysicalInventoryRepository.export();
@@ -378,20 +378,20 @@ namespace TR.Zenrenor.Weigh.Viewmodels
                     // file is downloaded from.
                     var data = JsonConvert.DeserializeObject<Response>(response);
                     // Resolves the chosen name to an absolute path for the download target.
-                    var path = System.IO.Path.GetFullPath(saveFileDialog1.FileName);
+                    var path = System.IO.Path.GetFullPath(saveFileDialog.FileName);
                     System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Hand;
                     // The menu is shown before the alert, because showing a screen hides the
                     // alert's panel.
                     showInventoriesMenu();
                     if (data?.code == Common.Common.CODE_SUCCESS)
                     {
-                        Models.TransactionsExportResponse transactions = JsonConvert.DeserializeObject<Models.TransactionsExportResponse>(response);
+                        Models.TransactionsExportResponse exportResponse = JsonConvert.DeserializeObject<Models.TransactionsExportResponse>(response);
 
                         using (var client = new WebClient())
                         {
                             // Downloads synchronously to the chosen path, replacing any file
                             // already there.
-                            client.DownloadFile(transactions.data, path);
+                            client.DownloadFile(exportResponse.data, path);
                         }
                         ShowAlert(Language.getInfo("message_inventory_was_exported"));
                     }

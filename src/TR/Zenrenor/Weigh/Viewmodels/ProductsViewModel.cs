@@ -142,10 +142,10 @@ namespace TR.Zenrenor.Weigh.Viewmodels
 
             // Rows missing a code or name are dropped here so the filter's Contains calls never
             // see null.
-            List<ProductList> tree = _products.Where(i => i.vCode != null && i.vProductName != null).ToList();
+            List<ProductList> filteredItems = _products.Where(i => i.vCode != null && i.vProductName != null).ToList();
             // At most 200 rows are shown; with 350 products the counter reads "Showing 200 of
             // 350".
-            _filteredProducts = new ObservableCollection<ProductList>(tree.Take(200));
+            _filteredProducts = new ObservableCollection<ProductList>(filteredItems.Take(200));
 
             ProductsFound = MessageProductsFound(_filteredProducts.Count, allProducts.Result.Count());
             // Resetting the filter runs ApplyFilter, which replaces the list built just above.
@@ -186,7 +186,6 @@ namespace TR.Zenrenor.Weigh.Viewmodels
         {
             try
             {
-                int g = SelectedAction.id;
                 if (SelectedAction.id > 1)
                 {
                     ProductRepository.delete(_products.Where(i => i.IsChecked == true).ToList());
@@ -235,8 +234,8 @@ namespace TR.Zenrenor.Weigh.Viewmodels
                 {
                     // Matching is case-sensitive and finds any substring of either the code or the
                     // name; filtered results have no 200-row cap.
-                    List<ProductList> tree = _products.Where(i => i.vCode != null && i.vProductName != null).ToList().Where(i => i.vCode.Contains(_filterText) || i.vProductName.Contains(_filterText)).ToList();
-                    Products = new ObservableCollection<ProductList>(tree);
+                    List<ProductList> filteredItems = _products.Where(i => i.vCode != null && i.vProductName != null).ToList().Where(i => i.vCode.Contains(_filterText) || i.vProductName.Contains(_filterText)).ToList();
+                    Products = new ObservableCollection<ProductList>(filteredItems);
                 }
 
                 // The total always counts the whole fetched list, including rows hidden because
@@ -252,8 +251,7 @@ namespace TR.Zenrenor.Weigh.Viewmodels
 
         private string MessageProductsFound(int productsFound, int products)
         {
-            string msg = Language.getInfo("message_showing") + " " + productsFound.ToString() + " " + Language.getInfo("message_of") + " " + products.ToString();
-            return msg;
+            return Language.getInfo("message_showing") + " " + productsFound.ToString() + " " + Language.getInfo("message_of") + " " + products.ToString();
         }
 
         /// <summary>

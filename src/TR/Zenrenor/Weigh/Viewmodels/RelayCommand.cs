@@ -29,13 +29,13 @@ namespace TR.Zenrenor.Weigh.Viewmodels
     /// Typed-parameter command. A parameter that can't be cast to T throws on CanExecute or
     /// Execute; a null parameter throws the same way when T is a value type.
     /// </summary>
-    public class RelayCommandB<T> : ICommand
+    public class RelayCommand<T> : ICommand
     {
         private readonly Action<T> _execute;
         private readonly Predicate<T> _canExecute;
         public event EventHandler CanExecuteChanged;
 
-        public RelayCommandB(Action<T> execute, Predicate<T> canExecute = null)
+        public RelayCommand(Action<T> execute, Predicate<T> canExecute = null)
         {
             _execute = execute;
             _canExecute = canExecute;

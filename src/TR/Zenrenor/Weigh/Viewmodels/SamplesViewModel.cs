@@ -126,7 +126,7 @@ namespace TR.Zenrenor.Weigh.Viewmodels
             // Subscribes to the controller's events before calling Sync, so data arriving after
             // the sync has a handler.
             serialController = (APSerialPortController)APCommunicationFactory.GetCommunication(CommunicationType.SERIAL, FirmwareVersion.B);
-            serialController.NewSerialPortDataRecieved += SerialPortController;
+            serialController.NewSerialPortDataRecieved += SerialPortController_NewSerialPortDataRecieved;
             serialController.OnScaleStatus += ScaleStatus;
             serialController.OnCheckNetwork += CheckNetwork;
             serialController.OnSecurityPermission += SecurityPermission;
@@ -257,7 +257,7 @@ namespace TR.Zenrenor.Weigh.Viewmodels
             serialController = null;
         }
 
-        private void SerialPortController(object sender, APSerialPortDataEventArgs e)
+        private void SerialPortController_NewSerialPortDataRecieved(object sender, APSerialPortDataEventArgs e)
         {
             {
                 try
@@ -273,7 +273,7 @@ namespace TR.Zenrenor.Weigh.Viewmodels
 
                         // Order matters: the net weight must be set before the per-piece weight,
                         // which reads NetWeight.
-                        NetWeight = GetNetWeiht();
+                        NetWeight = GetNetWeight();
 
                         TheoreticalWeight = GetTheoreticalWeight();
 
@@ -302,7 +302,7 @@ namespace TR.Zenrenor.Weigh.Viewmodels
         /// selected tare, and formats with two decimals, e.g. 10 lb with a 0.50 tare gives (10·k −
         /// 0.50) where k is WEIGHT_LB_TO_KG.
         /// </summary>
-        public string GetNetWeiht()
+        public string GetNetWeight()
         {
             float gross = 0;
 
@@ -312,11 +312,11 @@ namespace TR.Zenrenor.Weigh.Viewmodels
             
             if (UnitScale == Common.Common.UNIT_LB)
             {
-                gross = float.Parse(Weight) * float.Parse(Common.Common.WEIGHT_LB_TO_KG.ToString());
+                gross = float.Parse(Weight) * (float)Common.Common.WEIGHT_LB_TO_KG;
             }
             else if (UnitScale == Common.Common.UNIT_OZ)
             {
-                gross = float.Parse(Weight) * float.Parse(Common.Common.WEIGHT_OZ_TO_KG.ToString());
+                gross = float.Parse(Weight) * (float)Common.Common.WEIGHT_OZ_TO_KG;
             }
             
             float tare = 0;

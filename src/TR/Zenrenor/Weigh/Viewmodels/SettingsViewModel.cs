@@ -533,7 +533,7 @@ namespace TR.Zenrenor.Weigh.Viewmodels
                 ShowAlert(Language.getInfo("message_select_all_fields"));
                 return;
             }
-            string filePath = $"Sources\\serialport.json";
+            string filePath = "Sources\\serialport.json";
             // Every value, baud rate and data bits included, is written as its text name, and the
             // end-control value is always reset to the default.
             var dataCommunication = new

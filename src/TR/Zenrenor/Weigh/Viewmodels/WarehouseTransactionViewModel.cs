@@ -543,7 +543,7 @@ public class WarehouseTransactionViewModel : BaseViewModel
         // The cast assumes the factory returns a serial controller for SERIAL_PORT.
         serialController = (APSerialPortController) APCommunicationFactory.GetCommunication(
             CommunicationType.SERIAL_PORT, FirmwareVersion.FirmwareV310);
-        serialController.NewSerialPortDataRecieved += SerialPortController;
+        serialController.NewSerialPortDataRecieved += SerialPortController_NewSerialPortDataRecieved;
         serialController.OnScaleStatus += ScaleStatus;
         serialController.OnCheckNetwork += CheckNetwork;
         serialController.OnSecurityPermission += SecurityPermission;
@@ -593,7 +593,7 @@ public class WarehouseTransactionViewModel : BaseViewModel
     /// Runs on every reading the scale pushes. The work goes to a pool thread, so the try block
     /// only guards starting the task, not the parsing inside it.
     /// </summary>
-    private void SerialPortController(object sender, APSerialPortDataEventArgs e)
+    private void SerialPortController_NewSerialPortDataRecieved(object sender, APSerialPortDataEventArgs e)
     {
         try
         {
@@ -605,7 +605,7 @@ public class WarehouseTransactionViewModel : BaseViewModel
                 Weight = (e.Scale.weight == "") ? "0.0" : e.Scale.weight;
                 // Net weight has to be set before Pieces, because GetPieces parses NetWeight.
                 // Reversing the two would count pieces from the previous reading.
-                NetWeight = GetNetWeiht();
+                NetWeight = GetNetWeight();
                 Pieces = GetPieces();
             });
         }
@@ -619,20 +619,17 @@ public class WarehouseTransactionViewModel : BaseViewModel
     /// Converts the raw reading to kilograms and subtracts the tare. Example: 10 lb with a 0.5 kg
     /// tare gives 10 × WEIGHT_LB_TO_KG − 0.5, formatted to two decimals.
     /// </summary>
-    public string GetNetWeiht()
+    public string GetNetWeight()
     {
         // Any unit other than UNIT_LB or UNIT_OZ is taken as already in kilograms.
         var weightKg = float.Parse(Weight);
         if (UnitScale == Common.Common.UNIT_LB)
         {
-            // The constant goes through ToString and then float.Parse. That round trip and
-            // float.Parse both use the current culture, so the decimal separator has to agree
-            // between them.
-            weightKg = float.Parse(Weight) * float.Parse(Common.Common.WEIGHT_LB_TO_KG.ToString());
+            weightKg = float.Parse(Weight) * (float)Common.Common.WEIGHT_LB_TO_KG;
         }
         else if (UnitScale == Common.Common.UNIT_OZ)
         {
-            weightKg = float.Parse(Weight) * float.Parse(Common.Common.WEIGHT_OZ_TO_KG.ToString());
+            weightKg = float.Parse(Weight) * (float)Common.Common.WEIGHT_OZ_TO_KG;
         }
         float selectTare = 0;
         // With no tare selected the subtraction is zero, so the net weight equals the converted
@@ -656,10 +653,10 @@ public class WarehouseTransactionViewModel : BaseViewModel
         // A missing or empty weight per piece counts as zero, and a zero divisor yields zero pieces
         // instead of a division by zero.
         float fTheoreticalWeight = string.IsNullOrEmpty(TheoreticalWeight) ? 0:float.Parse(TheoreticalWeight);
-        float fGrossWeight = fTheoreticalWeight == 0 ? 0 : (float.Parse(NetWeight) / fTheoreticalWeight);
+        float fPieces = fTheoreticalWeight == 0 ? 0 : (float.Parse(NetWeight) / fTheoreticalWeight);
         // Math.Round on a double uses banker's rounding by default, so 2.5 rounds to 2 and 3.5
         // rounds to 4.
-        return (int)Math.Round(fGrossWeight, 0);
+        return (int)Math.Round(fPieces, 0);
     }
     
     #region methods
@@ -842,8 +839,8 @@ public class WarehouseTransactionViewModel : BaseViewModel
         {
             // No scale reading yet (null) or an empty one counts as zero.
             var kg = string.IsNullOrEmpty(NetWeight) ? 0 : float.Parse(NetWeight);
-            var kgMedium = kg / samplesCount;
-            TheoreticalWeight = kgMedium.ToString();
+            var kgPerPiece = kg / samplesCount;
+            TheoreticalWeight = kgPerPiece.ToString();
             // Pieces is recomputed right away so the count reflects the new weight per piece
             // without waiting for the next scale reading.
             Pieces = GetPieces();
