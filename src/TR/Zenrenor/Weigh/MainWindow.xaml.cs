@@ -54,8 +54,8 @@ namespace TR.Zenrenor.Weigh
         /// This field is never assigned before it is passed to Samples.
         /// </summary>
         Models.Product _product;
-        Services.IManagerFileCatalogs _IManagerFileCatalogs;
-        IWeighingResult _IWeighingResult;
+        Services.IManagerFileCatalogs _managerFileCatalogs;
+        IWeighingResult _weighingResult;
 
         public enum showSeccionMenu
         {
@@ -72,14 +72,14 @@ namespace TR.Zenrenor.Weigh
             // One view model instance serves as the weighing-result sink for both the warehouse
             // transaction view and the audit accounting view. It must be created before either
             // control, because each receives it in its constructor.
-            _IWeighingResult = new Viewmodels.PhysicalInventoryAuditoryAccountingViewModel(this);
-            warehouseTransaction = new Ui.WarehouseTransaction(this, _IWeighingResult);
-            physicalInventoryAuditoryAccounting = new Ui.PhysicalInventoryAuditoryAccounting(this, _IWeighingResult);
+            _weighingResult = new Viewmodels.PhysicalInventoryAuditoryAccountingViewModel(this);
+            warehouseTransaction = new Ui.WarehouseTransaction(this, _weighingResult);
+            physicalInventoryAuditoryAccounting = new Ui.PhysicalInventoryAuditoryAccounting(this, _weighingResult);
             physicalInventoryAuditory = new Ui.PhysicalInventoryAuditory(this);
             samples = new Ui.Samples(this, _product);
             settings = new Ui.Settings(this);
-            _IManagerFileCatalogs = new Viewmodels.ProductsViewModel();
-            products = new Ui.Products(_IManagerFileCatalogs);
+            _managerFileCatalogs = new Viewmodels.ProductsViewModel();
+            products = new Ui.Products(_managerFileCatalogs);
         }
 
         private void Main_Unloaded(object sender, RoutedEventArgs e)
@@ -206,14 +206,14 @@ namespace TR.Zenrenor.Weigh
         {
             ChangeTitle(Common.Language.getInfo("title_weighings"));
             hideButtonAndForms();
-            // WarehouseTransaction and GetWeighging show the same control instance. The only
-            // difference is this shared flag, which is false here and true in GetWeighging, so the
+            // WarehouseTransaction and GetWeighing show the same control instance. The only
+            // difference is this shared flag, which is false here and true in GetWeighing, so the
             // flag must be set before the control becomes the content.
             Common.Common.isModule = false;
             ContentMenu.Content = warehouseTransaction;
         }
 
-        public void GetWeighging()
+        public void GetWeighing()
         {
             ChangeTitle(Common.Language.getInfo("title_weighings"));
             hideButtonAndForms();
@@ -256,7 +256,7 @@ namespace TR.Zenrenor.Weigh
             ContentMenu.Content = products;
             // The catalog is reloaded through the shared view model each time the product screen
             // opens. The products control was built with this same instance.
-            _IManagerFileCatalogs.import("");
+            _managerFileCatalogs.import("");
         }
 
         public void NewProductDetail()
@@ -480,16 +480,14 @@ namespace TR.Zenrenor.Weigh
                     if (savefile.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     {
                         string path = Path.GetFullPath(savefile.FileName);
-                        string directoryPath = Path.GetDirectoryName(savefile.FileName);
-                        string pathName = Path.GetFileName(savefile.FileName);
                         System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
                         var response = await TransactionRepository.export(vFirstDate, vLastDate, path);
                         // The JSON is read twice. The generic Response supplies the code and
                         // message, and only on success is it read again to get the export data.
-                        Response responseImport = JsonConvert.DeserializeObject<Response>(response);
+                        Response responseStatus = JsonConvert.DeserializeObject<Response>(response);
                         System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Hand;
 
-                        if (responseImport?.code == Common.Common.CODE_SUCCESS)
+                        if (responseStatus?.code == Common.Common.CODE_SUCCESS)
                         {
 
                             TransactionsExportResponse responseExport = JsonConvert.DeserializeObject<TransactionsExportResponse>(response);
@@ -547,16 +545,14 @@ namespace TR.Zenrenor.Weigh
                     if (savefile.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     {
                         string path = Path.GetFullPath(savefile.FileName);
-                        string directoryPath = Path.GetDirectoryName(savefile.FileName);
-                        string pathName = Path.GetFileName(savefile.FileName);
                         System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
                         var response = await TransactionRepository.exportTotals(vFirstDate, vLastDate, path);
                         // Only the code is checked here. The typed export response is read after
                         // success.
-                        Response responseImport = JsonConvert.DeserializeObject<Response>(response);
+                        Response responseStatus = JsonConvert.DeserializeObject<Response>(response);
                         System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Hand;
 
-                        if (responseImport?.code == Common.Common.CODE_SUCCESS)
+                        if (responseStatus?.code == Common.Common.CODE_SUCCESS)
                         {
 
                             TransactionsExportResponse responseExport = JsonConvert.DeserializeObject<TransactionsExportResponse>(response);
@@ -575,7 +571,7 @@ namespace TR.Zenrenor.Weigh
                         {
                             // Unlike the detail export, the totals export shows the server's own
                             // message on failure.
-                            showMessage(responseImport.message);
+                            showMessage(responseStatus.message);
                         }
                     }
 
@@ -619,14 +615,13 @@ namespace TR.Zenrenor.Weigh
                 if (savefile.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     string path = Path.GetFullPath(savefile.FileName);
-                    string pathName = Path.GetFileName(savefile.FileName);
                     System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
                     // The first argument is passed through to the repository as given.
                     var response = await ProductRepository.export(1,path);
-                    Response responseImport = JsonConvert.DeserializeObject<Response>(response);
+                    Response responseStatus = JsonConvert.DeserializeObject<Response>(response);
                     System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Hand;
 
-                    if (responseImport?.code == Common.Common.CODE_SUCCESS)
+                    if (responseStatus?.code == Common.Common.CODE_SUCCESS)
                     {
                         TransactionsExportResponse responseExport = JsonConvert.DeserializeObject<TransactionsExportResponse>(response);
                         if (!Common.Common.MODE_LOCAL)
@@ -642,7 +637,7 @@ namespace TR.Zenrenor.Weigh
                     }
                     else
                     {
-                        showMessage(responseImport.message);
+                        showMessage(responseStatus.message);
                     }
 
                     // The import and export buttons come back only after a file was chosen. A
@@ -699,7 +694,7 @@ namespace TR.Zenrenor.Weigh
 
                 // The product catalog is reloaded after every import attempt that does not throw,
                 // including a cancelled one.
-                _IManagerFileCatalogs.import("");
+                _managerFileCatalogs.import("");
             }
             catch (Exception ex)
             {

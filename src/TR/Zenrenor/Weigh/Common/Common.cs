@@ -151,7 +151,7 @@ namespace TR.Zenrenor.Weigh.Common
         /// <summary>
         /// Example: 10 kg × 2.2046 = 22.046 lb, close to the inverse of WEIGHT_LB_TO_KG.
         /// </summary>
-        public static double WEIGHT_KG_TO_LG = 2.2046;
+        public static double WEIGHT_KG_TO_LB = 2.2046;
         public static string UNIT_KG = "kg";
         public static string UNIT_LB = "lb";
         public static string UNIT_OZ = "oz";
@@ -163,10 +163,10 @@ namespace TR.Zenrenor.Weigh.Common
         /// is mode with modules
         /// </summary>
         public static bool isModule = false;
+        public static string MODULE_CODE = "";
         /// <summary>
         /// Read by Language.getInfo; an empty string means follow the current culture.
         /// </summary>
-        public static string isModule_CODE = "";
         public static string language_default = "";
         public static string URL_TERMS_AND_CONDITIONS = "https://company.example/aviso-de-privacidad";
         public static bool MODE_LOCAL = false;
@@ -180,13 +180,13 @@ namespace TR.Zenrenor.Weigh.Common
         public static bool SERVER_MODE = true;
 
 
-        // Config for local server, is mandatroty config IP_SERVER and PORT_SERVER 
+        // Config for local server, is mandatory config IP_SERVER and PORT_SERVER 
         public static string IP_SERVER = "192.168.1.65";
         public static string PORT_SERVER = "8888";
 
 
         /// <summary>
-        /// Default inventorry, warehouse and location
+        /// Default inventory, warehouse and location
         /// </summary>
         public static string NAME_INVENTORY_DEFAULT = "My Inventory";
 
@@ -328,15 +328,15 @@ namespace TR.Zenrenor.Weigh.Common
         /// <returns></returns>
         public static string getUrlService(string service)
         {
-            var urlSevice = "http://" + IP_SERVER + ":" + PORT_SERVER + "/api.stock-service.example/index.php/api" + service;
+            var urlService = "http://" + IP_SERVER + ":" + PORT_SERVER + "/api.stock-service.example/index.php/api" + service;
 
             // A value containing "www" or "http" counts as a full host URL, so the port and the
             // fixed segment are dropped and the value must hold its own scheme.
             if (IP_SERVER.Contains("www") || IP_SERVER.Contains("http"))
             {
-                urlSevice = IP_SERVER + "/index.php/api" + service;
+                urlService = IP_SERVER + "/index.php/api" + service;
             }
-            return urlSevice;
+            return urlService;
         }
         public static int getPhysicalInventory()
         {         

@@ -8,7 +8,7 @@ namespace TR.Zenrenor.Weigh.Common
     public class Validation
     {
         /// <summary>
-        /// Validation ton ensure that two dates are OK
+        /// Validation to ensure that two dates are OK
         /// </summary>
         /// <param name="date1"></param>
         /// <param name="date2"></param>
@@ -130,14 +130,14 @@ namespace TR.Zenrenor.Weigh.Common
 
         public static bool EmailIsValid(string email)
         {
-            string expresion;
-            expresion = @"\w+([-+.']\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*";
+            string expression;
+            expression = @"\w+([-+.']\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*";
             // The regex has no anchors, so IsMatch alone would accept text around an address.
-            if (Regex.IsMatch(email, expresion))
+            if (Regex.IsMatch(email, expression))
             {
                 // Removing every match must leave nothing, which rejects leftover characters such
                 // as spaces; two addresses run together can still pass.
-                if (Regex.Replace(email, expresion, String.Empty).Length == 0)
+                if (Regex.Replace(email, expression, String.Empty).Length == 0)
                 {
                     return true;
                 }

@@ -89,14 +89,14 @@ namespace TR.Zenrenor.Weigh.Ui
 
                     // The row's code is stored in shared static state before the scale read
                     // starts, so the weighing result can be matched back to this item.
-                    Common.Common.isModule_CODE = dc.vCode;
+                    Common.Common.MODULE_CODE = dc.vCode;
                     // The weighing result goes to the selected row.
                     ((Viewmodels.PhysicalInventoryAuditoryAccountingViewModel)DataContext).SelectedItem = dc;
 
                     var mainWindow = (MainWindow)Window.GetWindow(this);
                     // The scale is read through the main window; the quantity does not come back
                     // from this call.
-                    mainWindow.GetWeighging();
+                    mainWindow.GetWeighing();
 
                 }
             }
