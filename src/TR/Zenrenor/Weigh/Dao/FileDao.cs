@@ -34,8 +34,8 @@ namespace TR.Zenrenor.Weigh.Dao
                 cn.Open();
                 // idFile is an int, so the concatenated value is always a plain number.
                 string sql = @"SELECT * FROM tcFile WHERE idFile = " + file.idFile + ";";
-                var q = new SqliteCommand(sql, cn).ExecuteReader();
-                while (q.Read())
+                var reader = new SqliteCommand(sql, cn).ExecuteReader();
+                while (reader.Read())
                 {
                     exist = true;
                 }
@@ -114,10 +114,10 @@ namespace TR.Zenrenor.Weigh.Dao
                 string sql = @"SELECT idFile FROM tcFile WHERE vFilename = @vFilename;";
                 SqliteCommand cmd = new SqliteCommand(sql, cn);
                 cmd.Parameters.AddWithValue("@vFilename", file.vFilename ?? "");
-                var q = cmd.ExecuteReader();
-                while (q.Read())
+                var reader = cmd.ExecuteReader();
+                while (reader.Read())
                 {
-                    idFile = int.Parse(q["idFile"].ToString());
+                    idFile = int.Parse(reader["idFile"].ToString());
                 }
                 return idFile;
             }
@@ -140,10 +140,10 @@ namespace TR.Zenrenor.Weigh.Dao
             try
             {
                 string sql = @"SELECT vPath FROM tcFile WHERE idFile = " + idFile + ";";
-                var q = new SqliteCommand(sql, cn).ExecuteReader();
-                while (q.Read())
+                var reader = new SqliteCommand(sql, cn).ExecuteReader();
+                while (reader.Read())
                 {
-                    image = q["vPath"].ToString();
+                    image = reader["vPath"].ToString();
                 }
                 return image;
             }

@@ -42,8 +42,8 @@ namespace TR.Zenrenor.Weigh.Dao
                 SqliteConnection cn = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
                 cn.Open();
                 string sql = @"SELECT * FROM TdInventories WHERE InventoryId = " + inventory.InventoryId + ";";
-                var q = new SqliteCommand(sql, cn).ExecuteReader();
-                while (q.Read())
+                var reader = new SqliteCommand(sql, cn).ExecuteReader();
+                while (reader.Read())
                 {
                     exist = true;
                 }
@@ -140,12 +140,12 @@ namespace TR.Zenrenor.Weigh.Dao
                 // the session id throws when no numeric session is stored, and the catch turns
                 // that into the error JSON.
                 string sql = @"SELECT TcUsers.UserId, TcUsers.Name, TcUsers.Email, TcUsers.Status, TcUsers.Creation, TcUsers.LastUpdate, ifnull(TdInventories.InventoryId, 1) As 'InventoryId',ifnull(TdInventories.InventoryName, 'My Inventory') As 'InventoryName', ifnull(TdUserGroup.UserAdminId, TcUsers.UserId) As 'UserAdminId' FROM TcUsers LEFT JOIN TdInventories ON TcUsers.UserId = TdInventories.UserId LEFT JOIN TdUserGroup ON TdUserGroup.UserId = TcUsers.UserId WHERE TcUsers.UserId = " + int.Parse(Common.Common.getSession(Common.Common.SESSION_ID_USER)) + " ORDER BY InventoryName;";
-                var q = new SqliteCommand(sql, cn).ExecuteReader();
-                while (q.Read())
+                var reader = new SqliteCommand(sql, cn).ExecuteReader();
+                while (reader.Read())
                 {  
                     // Every column is parsed from its text form, so a non-numeric Status or id
                     // throws and the whole list is replaced by the error JSON.
-                    list.Add(new Models.Inventory(int.Parse(q["InventoryId"].ToString()), int.Parse(q["UserId"].ToString()), q["InventoryName"].ToString(), int.Parse(q["Status"].ToString()), q["Creation"].ToString(), q["LastUpdate"].ToString()));
+                    list.Add(new Models.Inventory(int.Parse(reader["InventoryId"].ToString()), int.Parse(reader["UserId"].ToString()), reader["InventoryName"].ToString(), int.Parse(reader["Status"].ToString()), reader["Creation"].ToString(), reader["LastUpdate"].ToString()));
                 }
                 // The message says products although the data is inventories. Callers see only
                 // code, message and data.
@@ -172,10 +172,10 @@ namespace TR.Zenrenor.Weigh.Dao
                 SqliteCommand cmd = new SqliteCommand(sql, cn);
                 cmd.Parameters.AddWithValue("@UserId", inventory.UserId);
                 cmd.Parameters.AddWithValue("@InventoryName", inventory.InventoryName ?? "");
-                var q = cmd.ExecuteReader();
-                while (q.Read())
+                var reader = cmd.ExecuteReader();
+                while (reader.Read())
                 {
-                    id = int.Parse(q["InventoryId"].ToString());
+                    id = int.Parse(reader["InventoryId"].ToString());
                 }
                 cn.Close();
             }

@@ -285,7 +285,7 @@ namespace TR.Zenrenor.Weigh.Dao
             conn.Open();
             try
             {
-                string slq = "SELECT " +
+                string sql = "SELECT " +
                 "tcProduct.idProduct," +
                 "tcBusinessUnit.vBusinessUnit," +
                 "tcProductType.vProductType," +
@@ -310,7 +310,7 @@ namespace TR.Zenrenor.Weigh.Dao
                 " WHERE idProduct = " + id +
                 " ORDER BY tcProduct.vName;";
 
-                SqliteCommand cmd = new SqliteCommand(slq, conn);
+                SqliteCommand cmd = new SqliteCommand(sql, conn);
                 SqliteDataReader dr = cmd.ExecuteReader();
                 // If the inventory join yields several rows, each pass overwrites the locals, so
                 // the values from the last row read are the ones returned.
@@ -403,9 +403,9 @@ namespace TR.Zenrenor.Weigh.Dao
 
             try
             {
-                string slq = "SELECT * FROM TdTransactions ORDER BY TransactionId desc limit 1;";
+                string sql = "SELECT * FROM TdTransactions ORDER BY TransactionId desc limit 1;";
 
-                SqliteCommand cmd = new SqliteCommand(slq, conn);
+                SqliteCommand cmd = new SqliteCommand(sql, conn);
                 SqliteDataReader dr = cmd.ExecuteReader();
                 while (dr.Read())
                 {
@@ -502,7 +502,7 @@ namespace TR.Zenrenor.Weigh.Dao
 
             try
             {
-                string slq = "SELECT " +
+                string sql = "SELECT " +
                 "TdTransactions.Folio," +
                 "tcProduct.vName," +
                 "tcProduct.vCode," +
@@ -513,7 +513,7 @@ namespace TR.Zenrenor.Weigh.Dao
                 " GROUP BY tcProduct.vCode" +
                 " ORDER BY tcProduct.vCode;";
 
-                SqliteCommand cmd = new SqliteCommand(slq, conn);
+                SqliteCommand cmd = new SqliteCommand(sql, conn);
                 SqliteDataReader dr = cmd.ExecuteReader();
                 while (dr.Read())
                 {
@@ -557,7 +557,7 @@ namespace TR.Zenrenor.Weigh.Dao
             {
                 string offArg = (offset != 0) ? "LIMIT " + offset + ";" : ";";
 
-                string slq = "SELECT " +
+                string sql = "SELECT " +
                 "TdTransactions.TransactionId AS 'idTransaction', " +
                 "TdTransactions.UserId, " +
                 "TdTransactions.ProductId, " +
@@ -585,7 +585,7 @@ namespace TR.Zenrenor.Weigh.Dao
                 " ORDER BY TdTransactions.TransactionId DESC " +
                 offArg;
 
-                SqliteCommand cmd = new SqliteCommand(slq, conn);
+                SqliteCommand cmd = new SqliteCommand(sql, conn);
                 SqliteDataReader dr = cmd.ExecuteReader();
                 while (dr.Read())
                 {

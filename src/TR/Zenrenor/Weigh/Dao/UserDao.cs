@@ -36,9 +36,9 @@ namespace TR.Zenrenor.Weigh.Dao
             {
                 var connectdb = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
                 connectdb.Open();
-                SqliteCommand cmd3 = new SqliteCommand("SELECT * FROM TcUsers WHERE Email = @email;", connectdb);
-                cmd3.Parameters.AddWithValue("@email", user.Email ?? "");
-                SqliteDataReader reader = cmd3.ExecuteReader();
+                SqliteCommand cmd = new SqliteCommand("SELECT * FROM TcUsers WHERE Email = @email;", connectdb);
+                cmd.Parameters.AddWithValue("@email", user.Email ?? "");
+                SqliteDataReader reader = cmd.ExecuteReader();
 
                 while (reader.Read())
                 {
@@ -98,8 +98,8 @@ namespace TR.Zenrenor.Weigh.Dao
             try
             {
                 int id = await UserDao.inventory(idUser);
-                int idW = await UserDao.warehouse(id);
-                int idL = await UserDao.location(idW);
+                int idWarehouse = await UserDao.warehouse(id);
+                int idLocation = await UserDao.location(idWarehouse);
 
                 return JsonConvert.SerializeObject(new {code = Common.Common.CODE_SUCCESS, message = "Inventory was saved"}); 
             }
@@ -114,11 +114,11 @@ namespace TR.Zenrenor.Weigh.Dao
             try
             {
                 string response = await InventoryRepository.save(new Inventory(){InventoryId = Common.Common.ID_ZERO, UserId = id, InventoryName = Common.Common.NAME_INVENTORY_DEFAULT, Status = Common.Common.STATUS_SUCCESS, Creation = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), LastUpdate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")});
-                ResponseData? rp = JsonConvert.DeserializeObject<ResponseData>(response);
+                ResponseData? responseData = JsonConvert.DeserializeObject<ResponseData>(response);
                 int inventoryId = 0;
-                if (rp?.code == Common.Common.CODE_SUCCESS)
+                if (responseData?.code == Common.Common.CODE_SUCCESS)
                 {
-                    inventoryId = int.Parse(rp.data);        
+                    inventoryId = int.Parse(responseData.data);        
                 }
                 return inventoryId;
             }
@@ -133,11 +133,11 @@ namespace TR.Zenrenor.Weigh.Dao
             try
             {
                 string response = await WarehouseRepository.save(new Warehouse(){WarehouseId = Common.Common.ID_ZERO, InventoryId = id, WarehouseName = Common.Common.NAME_WAREHOUSE_DEFAULT});
-                ResponseData? rp = JsonConvert.DeserializeObject<ResponseData>(response);
+                ResponseData? responseData = JsonConvert.DeserializeObject<ResponseData>(response);
                 int warehouseId = 0;
-                if (rp?.code == Common.Common.CODE_SUCCESS)
+                if (responseData?.code == Common.Common.CODE_SUCCESS)
                 {
-                    warehouseId = int.Parse(rp.data);        
+                    warehouseId = int.Parse(responseData.data);        
                 }
                 return warehouseId;
             }
@@ -152,13 +152,13 @@ namespace TR.Zenrenor.Weigh.Dao
             try
             {
                 string response = await LocationRepository.save(new Locations(){LocationId = Common.Common.ID_ZERO, WarehouseId = id, LocationName = Common.Common.NAME_LOCATION_DEFAULT, Code = ""});
-                ResponseData? rp = JsonConvert.DeserializeObject<ResponseData>(response);
-                int warehouseId = 0;
-                if (rp?.code == Common.Common.CODE_SUCCESS)
+                ResponseData? responseData = JsonConvert.DeserializeObject<ResponseData>(response);
+                int locationId = 0;
+                if (responseData?.code == Common.Common.CODE_SUCCESS)
                 {
-                    warehouseId = int.Parse(rp.data);        
+                    locationId = int.Parse(responseData.data);        
                 }
-                return warehouseId;
+                return locationId;
             }
             catch (Exception e)
             {
@@ -172,16 +172,16 @@ namespace TR.Zenrenor.Weigh.Dao
             {
                 var connectdb = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
                 connectdb.Open();
-                SqliteCommand cmd1 = connectdb.CreateCommand();
-                cmd1.CommandText = "UPDATE TcUsers SET UserProfileId = " + user.UserProfileId.ToString() + ",Name = @name,Password = @password,Status = " + user.Status.ToString() + ",LastUpdate = @lastUpdate WHERE Email = @email;";
-                cmd1.Parameters.AddWithValue("@name", user.Name ?? "");
-                cmd1.Parameters.AddWithValue("@password", user.Password ?? "");
-                cmd1.Parameters.AddWithValue("@lastUpdate", user.LastUpdate ?? "");
-                cmd1.Parameters.AddWithValue("@email", user.Email ?? "");
-                cmd1.ExecuteNonQuery();
-                cmd1.Parameters.Clear();
-                cmd1.CommandText = "SELECT last_insert_rowid();";
-                cmd1.ExecuteScalar();
+                SqliteCommand cmd = connectdb.CreateCommand();
+                cmd.CommandText = "UPDATE TcUsers SET UserProfileId = " + user.UserProfileId.ToString() + ",Name = @name,Password = @password,Status = " + user.Status.ToString() + ",LastUpdate = @lastUpdate WHERE Email = @email;";
+                cmd.Parameters.AddWithValue("@name", user.Name ?? "");
+                cmd.Parameters.AddWithValue("@password", user.Password ?? "");
+                cmd.Parameters.AddWithValue("@lastUpdate", user.LastUpdate ?? "");
+                cmd.Parameters.AddWithValue("@email", user.Email ?? "");
+                cmd.ExecuteNonQuery();
+                cmd.Parameters.Clear();
+                cmd.CommandText = "SELECT last_insert_rowid();";
+                cmd.ExecuteScalar();
                 connectdb.Close();
 
                 return JsonConvert.SerializeObject(new {code = Common.Common.CODE_SUCCESS, message = "User was saved"});
@@ -215,8 +215,8 @@ namespace TR.Zenrenor.Weigh.Dao
             {
                 var connectdb = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
                 connectdb.Open();
-                SqliteCommand cmd3 = new SqliteCommand("SELECT * FROM TdUserGroup WHERE UserId = " + user.UserId.ToString() + " AND UserAdminId = " + int.Parse(Common.Common.getSession(Common.Common.SESSION_ID_USER)).ToString() + ";", connectdb);
-                SqliteDataReader reader = cmd3.ExecuteReader();
+                SqliteCommand cmd = new SqliteCommand("SELECT * FROM TdUserGroup WHERE UserId = " + user.UserId.ToString() + " AND UserAdminId = " + int.Parse(Common.Common.getSession(Common.Common.SESSION_ID_USER)).ToString() + ";", connectdb);
+                SqliteDataReader reader = cmd.ExecuteReader();
 
                 while (reader.Read())
                 {
@@ -284,9 +284,9 @@ namespace TR.Zenrenor.Weigh.Dao
             {
                 var connectdb = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
                 connectdb.Open();
-                SqliteCommand cmd3 = connectdb.CreateCommand();
-                cmd3.CommandText = "DELETE FROM TcUsers WHERE UserId = " + user.UserId.ToString() + ";";
-                cmd3.ExecuteNonQuery();
+                SqliteCommand cmd = connectdb.CreateCommand();
+                cmd.CommandText = "DELETE FROM TcUsers WHERE UserId = " + user.UserId.ToString() + ";";
+                cmd.ExecuteNonQuery();
                 connectdb.Close();
             }
             catch (Exception e)
@@ -297,33 +297,33 @@ namespace TR.Zenrenor.Weigh.Dao
         
         public static async Task<int> getId(User user)
         {
-            int id_2 = 0;
+            int id = 0;
             try
             {
                 var connectdb = new SqliteConnection("Data Source=" + Common.Common.DATABASE_PATH + ";");
                 connectdb.Open();
-                SqliteCommand cmd3 = new SqliteCommand("SELECT * FROM TcUsers WHERE Email = @email AND Password=@password;", connectdb);
-                cmd3.Parameters.AddWithValue("@email", user.Email ?? "");
-                cmd3.Parameters.AddWithValue("@password", user.Password ?? "");
-                SqliteDataReader reader = cmd3.ExecuteReader();
+                SqliteCommand cmd = new SqliteCommand("SELECT * FROM TcUsers WHERE Email = @email AND Password=@password;", connectdb);
+                cmd.Parameters.AddWithValue("@email", user.Email ?? "");
+                cmd.Parameters.AddWithValue("@password", user.Password ?? "");
+                SqliteDataReader reader = cmd.ExecuteReader();
                 while (reader.Read())
                 {
-                    id_2 = int.Parse(reader["UserId"].ToString());
+                    id = int.Parse(reader["UserId"].ToString());
                 }
 
                 connectdb.Close();
             }
             catch (Exception e)
             {
-                id_2 = 0;
+                id = 0;
             }
 
-            return id_2;
+            return id;
         }
         
         public static async Task<string> getUser(User user)
         {
-            bool is_count_2 = false;
+            bool is_count = false;
             string id = "";
             string profile_id = "";
             string name = "";
@@ -341,14 +341,14 @@ namespace TR.Zenrenor.Weigh.Dao
 
                 while (reader.Read())
                 {
-                    is_count_2 = true;
+                    is_count = true;
                     id = reader["UserId"].ToString();
                     profile_id = reader["UserProfileId"].ToString();
                     name = reader["Name"].ToString();
                     email = reader["Email"].ToString();
                 }
 
-                if (is_count_2)
+                if (is_count)
                 {
                     var data = new {
                         idUser = id, 

@@ -47,11 +47,11 @@ namespace TR.Zenrenor.Weigh.Dao
                 var sql = "SELECT * FROM TcWarehouses WHERE WarehouseId = " +
                     warehouse.WarehouseId.ToString() + ";";
 
-                var mySqlCommand = new SqliteCommand(sql, mConnection);
+                var sqliteCommand = new SqliteCommand(sql, mConnection);
 
-                SqliteDataReader mySqlDataReader = mySqlCommand.ExecuteReader();
+                SqliteDataReader reader = sqliteCommand.ExecuteReader();
                 // Any row at all sets the flag; the number of matching rows does not matter.
-                while (mySqlDataReader.Read())
+                while (reader.Read())
                 {
                     returnValue = true;
                 }
@@ -179,17 +179,17 @@ namespace TR.Zenrenor.Weigh.Dao
             try
             {
                 var sql = "SELECT * FROM TcWarehouses WHERE InventoryId = " + inventoryId.ToString() + ";";
-                var mySqlCommand = new SqliteCommand(sql, mConnection);
-                var mySqlDataReader = mySqlCommand.ExecuteReader();
+                var sqliteCommand = new SqliteCommand(sql, mConnection);
+                var reader = sqliteCommand.ExecuteReader();
 
-                while (mySqlDataReader.Read())
+                while (reader.Read())
                 {
                     // Each column goes through ToString and int.Parse; a NULL id column would
                     // throw here and return the error JSON.
                     lWarehouses.Add(new Warehouse(
-                        int.Parse(mySqlDataReader["WarehouseId"].ToString()),
-                        int.Parse(mySqlDataReader["InventoryId"].ToString()),
-                        mySqlDataReader["WarehouseName"].ToString()
+                        int.Parse(reader["WarehouseId"].ToString()),
+                        int.Parse(reader["InventoryId"].ToString()),
+                        reader["WarehouseName"].ToString()
                     ));
                 }
                 mConnection.Close();
@@ -231,13 +231,13 @@ namespace TR.Zenrenor.Weigh.Dao
                     warehouse.InventoryId.ToString() + 
                     " AND WarehouseName = @warehouseName;";
 
-                var mySqlCommand = new SqliteCommand(sql, mConnection);
-                mySqlCommand.Parameters.AddWithValue("@warehouseName", warehouse.WarehouseName ?? "");
-                SqliteDataReader mySqlDataReader = mySqlCommand.ExecuteReader();
+                var sqliteCommand = new SqliteCommand(sql, mConnection);
+                sqliteCommand.Parameters.AddWithValue("@warehouseName", warehouse.WarehouseName ?? "");
+                SqliteDataReader reader = sqliteCommand.ExecuteReader();
                 // If several rows share the inventory and name, the last one read wins.
-                while (mySqlDataReader.Read())
+                while (reader.Read())
                 {
-                    warehouseId = int.Parse(mySqlDataReader["WarehouseId"].ToString());
+                    warehouseId = int.Parse(reader["WarehouseId"].ToString());
                 }
                 mConnection.Close();
             }
