@@ -43,9 +43,9 @@ namespace TR.Zenrenor.Weigh.Repositories
         /// <summary>
         /// Only a name is passed; any id comes from the DAO's string result.
         /// </summary>
-        public static async Task<string> create(string InventoryName)
+        public static async Task<string> create(string inventoryName)
         {
-            return await PhysicalInventoryDao.create(InventoryName);
+            return await PhysicalInventoryDao.create(inventoryName);
         }
     }
 }

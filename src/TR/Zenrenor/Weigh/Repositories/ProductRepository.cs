@@ -55,13 +55,13 @@ namespace TR.Zenrenor.Weigh.Repositories
         /// <summary>
         /// Products are filtered by both the inventory and the warehouse id in either mode.
         /// </summary>
-        public static async Task<string> products(int InventoryId, int WarehouseId)
+        public static async Task<string> products(int inventoryId, int warehouseId)
         {
 
             if (Common.Common.MODE_LOCAL)
-                return await ProductDao.getAllProducts(InventoryId, WarehouseId);
+                return await ProductDao.getAllProducts(inventoryId, warehouseId);
             else
-                return await ProductDao.products(InventoryId, WarehouseId);
+                return await ProductDao.products(inventoryId, warehouseId);
         }
 
         public static async Task<string> productDetail(int id)
@@ -115,11 +115,11 @@ namespace TR.Zenrenor.Weigh.Repositories
                         vCode = product.Code == null ? "" : product.Code,
                         vDescription = product.Description == null ? "" : product.Description,
                         vName = product.Name == null ? "" : product.Name,
-                        fTheoreticalWeight = product.TheoreticalWeight == null ? 0.ToString() : (product.TheoreticalWeight).ToString(),
-                        QuantityAvailable = product.QuantityAvailable == null ? 0.ToString() : (product.QuantityAvailable).ToString(),
-                        QuantityOnHand = 0.ToString(),
-                        InventoryId = 1.ToString(),
-                        InventoryItemId = 0.ToString(),
+                        fTheoreticalWeight = product.TheoreticalWeight == null ? "0" : product.TheoreticalWeight.ToString(),
+                        QuantityAvailable = product.QuantityAvailable == null ? "0" : product.QuantityAvailable.ToString(),
+                        QuantityOnHand = "0",
+                        InventoryId = "1",
+                        InventoryItemId = "0",
 
                     });
                 }
@@ -130,12 +130,12 @@ namespace TR.Zenrenor.Weigh.Repositories
                 return await ProductDao.import(pathFile, nameFile);
         }
 
-        public static async Task<string> export(int InventoryId, string pathDownload)
+        public static async Task<string> export(int inventoryId, string pathDownload)
         {
             if (Common.Common.MODE_LOCAL)
-                return await ProductDao.exportProducts(InventoryId, pathDownload);
+                return await ProductDao.exportProducts(inventoryId, pathDownload);
             else
-                return await ProductDao.export(InventoryId, pathDownload);
+                return await ProductDao.export(inventoryId, pathDownload);
         }
     }
 }

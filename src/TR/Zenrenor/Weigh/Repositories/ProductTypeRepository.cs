@@ -5,7 +5,7 @@ namespace TR.Zenrenor.Weigh.Repositories
 {
     public class ProductTypeRepository
     {
-        public ProductTypeDao ProductDao = new ProductTypeDao();
+        public ProductTypeDao ProductTypeDao = new ProductTypeDao();
 
         /// <summary>
         /// Name-to-id lookup; it runs synchronously, unlike the other methods.
