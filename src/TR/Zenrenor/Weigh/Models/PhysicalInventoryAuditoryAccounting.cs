@@ -22,26 +22,26 @@ namespace TR.Zenrenor.Weigh.Models
         public string Button
         { 
             get { 
-                    string variable = "Visible";
+                    string visibility = "Visible";
                     // Validated rows hide this button and show ButtonValidated, so exactly one of
                     // the two is visible.
-                    if (iStatus == "VALIDATED")
+                    if (iStatus == Common.Common.VSTATUS_VALIDATED)
                     {
-                        variable = "Collapsed";
+                        visibility = "Collapsed";
                     }
-                    return variable;
+                    return visibility;
                 }
         }
         public string ButtonValidated
         {
             get
             {
-                string variable = "Collapsed";
-                if (iStatus == "VALIDATED")
+                string visibility = "Collapsed";
+                if (iStatus == Common.Common.VSTATUS_VALIDATED)
                 {
-                    variable = "Visible";
+                    visibility = "Visible";
                 }
-                return variable;
+                return visibility;
             }
         }
 
@@ -50,25 +50,25 @@ namespace TR.Zenrenor.Weigh.Models
         public string ButtonAccounting
         { 
             get { 
-                    string variable = "Visible";
+                    string visibility = "Visible";
                     // PENDING is the only status that hides this button and shows ButtonPending;
                     // any other value shows this one.
-                    if (iStatus == "PENDING")
+                    if (iStatus == Common.Common.VSTATUS_PENDING)
                     {
-                        variable = "Collapsed";
+                        visibility = "Collapsed";
                     }
-                    return variable;
+                    return visibility;
                 }
         }
         public string ButtonPending
         { 
             get { 
-                    string variable = "Collapsed";
-                    if(iStatus == "PENDING")
+                    string visibility = "Collapsed";
+                    if(iStatus == Common.Common.VSTATUS_PENDING)
                     {
-                        variable = "Visible";
+                        visibility = "Visible";
                     }
-                    return variable;
+                    return visibility;
                 }
         }
         /// <summary>

@@ -74,7 +74,8 @@ namespace TR.Zenrenor.Weigh.Models
     }
 
     /// <summary>
-    /// Typed view of a product for display, with weight and stock already parsed to numbers.
+    /// One row of the products CSV file, as imported and exported; an empty weight or quantity cell
+    /// reads as null.
     /// </summary>
     public class ProductInfo
     {
